@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PageInfo : MonoBehaviour {
+
+    public Number currentPangNum;
+    public Number totalPageNum;
+}

@@ -1,0 +1,103 @@
+using UnityEngine;
+using System.Xml;
+
+public class StoneInfo {
+    public const int EFFECT_TYPE_TEMPERATURE = 0;
+    public const int EFFECT_TYPE_HUMIDITY = 1;
+    public const int EFFECT_TYPE_TIME = 2;
+    public const int EFFECT_TYPE_GERM = 3;
+    public const int EFFECT_SUB_TYPE_TEMPERATURE_UP = 0;
+    public const int EFFECT_SUB_TYPE_TEMPERATURE_DOWN = 1;
+    public const int EFFECT_SUB_TYPE_HUMIDITY_UP = 2;
+    public const int EFFECT_SUB_TYPE_HUMIDITY_DOWN = 3;
+    public const int EFFECT_SUB_TYPE_TIME_DAY = 4;
+    public const int EFFECT_SUB_TYPE_TIME_NIGHT = 5;
+    public const int EFFECT_SUB_TYPE_GERM_UP = 6;
+    public const int EFFECT_SUB_TYPE_GERM_DOWN = 7;
+
+    public const int GERM_VAL_SICK_TIME_COEFFICIENT = 0;
+    public const int GERM_VAL_INFECT_TIME_COEFFICIENT = 1;
+
+    public const string TAG_MASTER_DATA = "MasterData";
+    public const string TAG_STONE_INFO = "StoneInfo";
+    const string TAG_DESCRIPTIONS = "Descriptions";
+    const string TAG_DESCRIPTIONS_LINE = "Line";
+    const string TAG_VALS = "Vals";
+    const string TAG_VAL = "Val";
+
+    const string ATTRIBUTE_ID = "id";
+    const string ATTRIBUTE_NAME = "name";
+    const string ATTRIBUTE_PRICE = "price";
+    const string ATTRIBUTE_TYPE = "type";
+    const string ATTRIBUTE_SUB_TYPE = "subType";
+    const string ATTRIBUTE_EFFECT_TIME = "effectTime";
+
+    int _id;
+    string _name;
+    string[] descriptions;
+    int _price;
+    int _type;
+    int _subType;
+    long _effectTime;
+    float[] vals;
+
+    public StoneInfo(XmlNode node) {
+        _id = int.Parse(node.Attributes[ATTRIBUTE_ID].Value);
+        _name = node.Attributes[ATTRIBUTE_NAME].Value;
+        _price = int.Parse(node.Attributes[ATTRIBUTE_PRICE].Value);
+        _type = int.Parse(node.Attributes[ATTRIBUTE_TYPE].Value);
+        _subType = int.Parse(node.Attributes[ATTRIBUTE_SUB_TYPE].Value);
+        _effectTime = long.Parse(node.Attributes[ATTRIBUTE_EFFECT_TIME].Value);
+
+        XmlNode tmpNode = node.SelectNodes(TAG_DESCRIPTIONS)[0];
+        XmlNodeList nodes;
+        if (tmpNode != null) {
+            nodes = tmpNode.SelectNodes(TAG_DESCRIPTIONS_LINE);
+            descriptions = new string[nodes.Count];
+            for (int i = 0; i < descriptions.Length; ++i) {
+                descriptions[i] = nodes[i].InnerText;
+            }
+        }
+
+        tmpNode = node.SelectNodes(TAG_VALS)[0];
+        if (tmpNode != null) {
+            nodes = tmpNode.SelectNodes(TAG_VAL);
+            vals = new float[nodes.Count];
+            for (int i = 0; i < vals.Length; ++i) {
+                vals[i] = float.Parse(nodes[i].InnerText);
+            }
+        }
+    }
+
+    public int id {
+        get { return _id; }
+    }
+
+    public string name {
+        get { return _name; }
+    }
+
+    public int price {
+        get { return _price; }
+    }
+
+    public int type {
+        get { return _type; }
+    }
+
+    public int subType {
+        get { return _subType; }
+    }
+
+    public long effectTime {
+        get { return _effectTime; }
+    }
+
+    public string[] GetDescriptions() {
+        return descriptions;
+    }
+
+    public float GetVal(int index) {
+        return vals[index];
+    }
+}

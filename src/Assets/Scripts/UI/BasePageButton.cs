@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BasePageButton : MonoBehaviour
+{
+	public ButtonObject buttonObject;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CompletePercentageTitle : MonoBehaviour
+{
+	public Number parcentage;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DownloadGage : MonoBehaviour
+{
+	public Number parcentage;
+}

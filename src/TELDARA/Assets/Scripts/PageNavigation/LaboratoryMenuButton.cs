@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LaboratoryMenuButton : MonoBehaviour {
+    public ButtonObject buttonObject;
+    public Renderer newMark;
+}
