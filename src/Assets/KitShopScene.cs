@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Sane.IO;
 
 /// <summary>部品作成画面</summary>
 public class KitShopScene : AbstractScene, INetworkClient {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using bramerix;
 
 public class LaboratoryMenuScene : AbstractScene, INetworkClient
 {
