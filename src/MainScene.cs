@@ -113,7 +113,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				} else if(trigger.type == DiaryInfo.EventTrigger.Type.ENVIRONMENT_TIME) {
 					int val = trigger.GetVal(0);
 					if(val == 0) {
-						if(roomBgManager.state != RoomBgManager.State.MORNING) {
+						if(roomBgManager.state != RoomBgManager.State.DAY) {
 							isMet = false;
 							break;
 						}

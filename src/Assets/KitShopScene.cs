@@ -248,8 +248,8 @@ public class KitShopScene : AbstractScene, INetworkClient {
 	bool INetworkClient.Read(int responseTag, DataInputStream din) {
 		switch (responseTag) {
 		case 202010: {
-			int fileSize = din.ReadInt();
-			byte[] fileData = din.ReadBytes(fileSize);
+			int fileSize = din.ReadInt(true);
+			byte[] fileData = din.ReadBytes(fileSize, false);
 			if (Utils.SaveLocalFile(currentDownloadFile, fileData)) {
 				return true;
 			} else {
@@ -1029,7 +1029,7 @@ public class KitShopScene : AbstractScene, INetworkClient {
 		case State.DOWNLOAD_OYAJI:
 			if(networkManager.state != NetworkManager.State.CONNECTING) {
 				switch(networkManager.state) {
-				case NetworkManager.State.CONNECTED: {
+				case NetworkManager.State.NONE: {
 					bool decompressResult = true;
 					bool unknownResult = false;
 					if(!UnityEngine.Application.isEditor) {
@@ -1235,7 +1235,7 @@ public class KitShopScene : AbstractScene, INetworkClient {
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer4");
-			tutorialDialog.SetTutorial(GametutorialPageMessage.EXTEND_CAGE_3_1, (int)Button.NEXT, (int)Button.BACK, ButtonEventHandler);
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_TREE_3, (int)Button.NEXT, (int)Button.BACK, ButtonEventHandler);
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.TREE_TUTORIAL_MESSAGE_1);
@@ -1267,7 +1267,7 @@ public class KitShopScene : AbstractScene, INetworkClient {
 		case State.TREE_TUTORIAL_MESSAGE_2_INIT:
 			soundManager.PlaySeVo(SeVoId.SE_OPEN);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer4");
-			tutorialDialog.SetTutorial(GametutorialPageMessage.EXTEND_CAGE_4_1, (int)Button.NEXT, (int)Button.BACK, ButtonEventHandler);
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_TREE_4, (int)Button.NEXT, (int)Button.BACK, ButtonEventHandler);
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.TREE_TUTORIAL_MESSAGE_2);

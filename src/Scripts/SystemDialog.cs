@@ -53,7 +53,7 @@ public class SystemDialog : MonoBehaviour, IWaitable {
         }
     }
 
-    public void SetContents(string[] strs, float characterSize, float lineSpace) {
+    public void SetContents(string[] strs, float characterSize = 10f, float lineSpace = 10f) {
         // テキストを複数行表示するやつ
         List<TextObject> texts = TextObject.CreateTexts(strs, fontPrefab, characterSize, TextObject.Anchor.TOP);
         float lineHeight = texts[0].height;

@@ -45,6 +45,11 @@ namespace UnityEngine
 			Answer(methodName, args);
 		}
 
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+		{
+			return Call<ReturnType>(methodName, args);
+		}
+
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
 			if (className == UNITY_PLAYER && fieldName == ACTIVITY) {
@@ -62,6 +67,12 @@ namespace UnityEngine
 		private object Answer(string methodName, object[] args)
 		{
 			Engine.Log("[android] " + className + "." + methodName + "(" + Arguments(args) + ")");
+			if (className == JavaPlugins.BILLING_PLUGIN) {
+				return JavaPlugins.AnswerBilling(methodName, args);
+			}
+			if (className == JavaPlugins.SNS_PLUGIN) {
+				return JavaPlugins.AnswerSNS(methodName, args);
+			}
 			switch (methodName) {
 			case "getFilesDir":
 				return new AndroidJavaObject(FILE);
@@ -79,15 +90,17 @@ namespace UnityEngine
 		{
 			string[] texts = new string[args.Length];
 			for (int i = 0; i < args.Length; i++) {
-				texts[i] = args[i] is string ? "\"" + args[i] + "\"" : args[i] is AndroidJavaObject ? ((AndroidJavaObject)args[i]).className : Convert.ToString(args[i]);
+				if (args[i] is string) {
+					texts[i] = "\"" + args[i] + "\"";
+				} else if (args[i] is byte[]) {
+					texts[i] = "byte[" + ((byte[])args[i]).Length + "]";
+				} else {
+					texts[i] = args[i] is AndroidJavaObject ? ((AndroidJavaObject)args[i]).className : Convert.ToString(args[i]);
+				}
 			}
 			return string.Join(", ", texts);
 		}
 
-		/** Forgets what a test's own call set on the Java side. */
-		internal static void Reset()
-		{
-		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

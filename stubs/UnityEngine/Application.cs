@@ -56,7 +56,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		private const string FILE_NAME = "PlayerPrefs.txt";
-		private static readonly Dictionary<string, int> values = new Dictionary<string, int>();
+		private static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
 		public static int GetInt(string key)
 		{
@@ -65,23 +65,46 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue)
 		{
-			int value;
-			return values.TryGetValue(key, out value) ? value : defaultValue;
+			string value;
+			int number;
+			return values.TryGetValue(key, out value) && int.TryParse(value, out number) ? number : defaultValue;
 		}
 
 		public static void SetInt(string key, int value)
 		{
+			SetString(key, value.ToString());
+		}
+
+		public static string GetString(string key)
+		{
+			string value;
+			return values.TryGetValue(key, out value) ? value : string.Empty;
+		}
+
+		public static void SetString(string key, string value)
+		{
 			values[key] = value;
-			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, int> pair in values) {
-				lines.Add(pair.Key + "=" + pair.Value);
-			}
-			File.WriteAllLines(Path.Combine(Engine.dataPath, FILE_NAME), lines);
+			Write();
 		}
 
 		public static bool HasKey(string key)
 		{
 			return values.ContainsKey(key);
+		}
+
+		public static void DeleteKey(string key)
+		{
+			values.Remove(key);
+			Write();
+		}
+
+		private static void Write()
+		{
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<string, string> pair in values) {
+				lines.Add(pair.Key + "=" + pair.Value);
+			}
+			File.WriteAllLines(Path.Combine(Engine.dataPath, FILE_NAME), lines);
 		}
 
 		internal static void Reload()
@@ -90,8 +113,8 @@ namespace UnityEngine
 			string file = Path.Combine(Engine.dataPath, FILE_NAME);
 			if (File.Exists(file)) {
 				foreach (string line in File.ReadAllLines(file)) {
-					int separator = line.LastIndexOf('=');
-					values[line.Substring(0, separator)] = int.Parse(line.Substring(separator + 1));
+					int separator = line.IndexOf('=');
+					values[line.Substring(0, separator)] = line.Substring(separator + 1);
 				}
 			}
 		}

@@ -99,6 +99,21 @@ namespace UnityEngine
 			return placeholder;
 		}
 
+		/** A blank asset of the given type (a sound, say) at a path that holds no text file. */
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(GameObject)) {
+				return Load(path);
+			}
+			Object placeholder;
+			if (!placeholders.TryGetValue(path, out placeholder)) {
+				placeholder = (Object)Activator.CreateInstance(systemTypeInstance, true);
+				placeholder.name = Path.GetFileName(path);
+				placeholders[path] = placeholder;
+			}
+			return placeholder;
+		}
+
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation();
@@ -123,6 +138,11 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			Start(url, null);
+		}
+
+		public WWW(string url, byte[] postData)
+		{
+			Start(url, postData);
 		}
 
 		private void Start(string url, byte[] postData)

@@ -21,6 +21,11 @@ namespace UnityEngine
 		public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		/** Host names of the code's URLs mapped to "127.0.0.1:PORT", so that no run leaves this machine. */
 		public static readonly Dictionary<string, string> hostMap = new Dictionary<string, string>();
+		/**
+		 * What the project's prefabs carried where a blank one cannot tell: "Script.field" of a prefab field
+		 * to the script that the prefab held (the host fills it).
+		 */
+		public static readonly Dictionary<string, Type> prefabScripts = new Dictionary<string, Type>();
 		public static int screenWidth = 640;
 		public static int screenHeight = 960;
 		/** Every log line (Debug, Android-side calls, requests) also goes to these listeners. */
@@ -59,7 +64,7 @@ namespace UnityEngine
 			Directory.CreateDirectory(dataPath);
 			PlayerPrefs.Reload();
 			Resources.ClearCache();
-			AndroidJavaObject.Reset();
+			JavaPlugins.Reset();
 		}
 
 		/** Builds the objects of the scene: Awake runs once every object and component of the scene exists. */

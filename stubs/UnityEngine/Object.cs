@@ -266,7 +266,7 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		internal Component AddComponent(Type type)
+		public Component AddComponent(Type type)
 		{
 			return Placeholders.Add(this, type, isPlaceholder, true);
 		}

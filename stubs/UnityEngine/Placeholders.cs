@@ -4,8 +4,9 @@
 //   with a blank one made on first use, and while it carries no script it takes the first script that the
 //   game asks of it through GetComponent<T>(), as the prefab would have carried it.
 // - When a script is added to a placeholder object or by the host, each of its serialized reference fields
-//   that is still null gets a blank placeholder (a child object carrying that component), an array field
-//   gets ARRAY_LENGTH blank elements and a string field gets "" (Unity never serializes null strings).
+//   that is still null gets a blank placeholder (a child object carrying that component, or for a prefab
+//   reference a blank prefab asset), an array field gets ARRAY_LENGTH blank elements (null elements of an
+//   array that the script made get blanks too) and a string field gets "" (Unity never serializes null strings).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,12 +98,16 @@ namespace UnityEngine
 			filling.Add(type);
 			try {
 				foreach (FieldInfo field in SerializedFields(type)) {
-					if (field.FieldType.IsValueType || field.GetValue(component) != null) {
-						continue;
-					}
-					object blank = Blank(field.FieldType, component.gameObject, field.Name);
-					if (blank != null) {
-						field.SetValue(component, blank);
+					object value = field.GetValue(component);
+					if (value is Array) {
+						Array array = (Array)value;
+						for (int i = 0; i < array.Length; i++) {
+							if (array.GetValue(i) == null) {
+								array.SetValue(Blank(field.FieldType.GetElementType(), component, field.Name, i), i);
+							}
+						}
+					} else if (value == null && !field.FieldType.IsValueType) {
+						field.SetValue(component, Blank(field.FieldType, component, field.Name, -1));
 					}
 				}
 			} finally {
@@ -124,8 +129,14 @@ namespace UnityEngine
 			}
 		}
 
-		private static object Blank(Type type, GameObject owner, string name)
+		/**
+		 * A blank value for a field (index: its element, or -1). A GameObject field, or a field named ...Prefab(s),
+		 * refers to a prefab: its placeholder is a blank prefab asset outside the scene, carrying the script that
+		 * Engine.prefabScripts names for it; any other component field refers to a part of the object: a child.
+		 */
+		private static object Blank(Type type, Component owner, string fieldName, int index)
 		{
+			string name = index < 0 ? fieldName : fieldName + "[" + index + "]";
 			if (type == typeof(string)) {
 				return string.Empty;
 			}
@@ -133,22 +144,27 @@ namespace UnityEngine
 				Type elementType = type.GetElementType();
 				Array array = Array.CreateInstance(elementType, ARRAY_LENGTH);
 				for (int i = 0; i < ARRAY_LENGTH; i++) {
-					array.SetValue(elementType.IsValueType ? Activator.CreateInstance(elementType) : Blank(elementType, owner, name + "[" + i + "]"), i);
+					array.SetValue(elementType.IsValueType ? Activator.CreateInstance(elementType) : Blank(elementType, owner, fieldName, i), i);
 				}
 				return array;
 			}
-			if (type == typeof(GameObject)) {
-				return Child(owner, name);
-			}
-			if (type == typeof(Transform)) {
-				return Child(owner, name).transform;
-			}
-			if (typeof(Component).IsAssignableFrom(type)) {
+			bool isPrefab = type == typeof(GameObject) || fieldName.EndsWith("Prefab") || fieldName.EndsWith("Prefabs");
+			if (type == typeof(GameObject) || type == typeof(Transform) || typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract && !IsEngineType(type) || filling.Contains(type)) {
 					return null;
 				}
-				GameObject child = Child(owner, name);
-				return IsEngineType(type) ? EngineComponent(child, type) : Add(child, type, true, true);
+				GameObject part = isPrefab ? GameObject.CreateAsset(name) : Child(owner.gameObject, name);
+				Type script;
+				if (isPrefab && Engine.prefabScripts.TryGetValue(owner.GetType().Name + "." + fieldName, out script)) {
+					Add(part, script, true, false);
+				}
+				if (type == typeof(GameObject)) {
+					return part;
+				}
+				if (type == typeof(Transform)) {
+					return part.transform;
+				}
+				return IsEngineType(type) ? EngineComponent(part, type) : (part.GetComponent(type) ?? Add(part, type, true, true));
 			}
 			if (type == typeof(Material)) {
 				return new Material();

@@ -37,4 +37,7 @@ public class PathConst
 
     /// <summary> 木画像ファイル名フォーマット </summary>
     public const string TREE_IMAGE_FILE_NAME_FORMAT    = "tree_{0:D2}.img";
+
+    /// <summary> 研究室背景画像ファイル名 </summary>
+    public const string BG_LABO_01                     = "bg_labo_01.img";
 }

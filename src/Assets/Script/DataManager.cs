@@ -640,11 +640,7 @@ public class DataManager : MonoBehaviour
                 Debug.LogWarning("invalid drop bonues stone.");
             }
 
-            if( isEnable &&
-                level >= info.needLevel )
-            {
-                weightTable.Add(info.weight);
-            }
+            weightTable.Add( isEnable && level >= info.needLevel ? info.weight : 0 );
         }
 
         return Utils.GetRandomIndexFromWeigthTable(weightTable.ToArray());

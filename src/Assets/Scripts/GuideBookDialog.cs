@@ -59,7 +59,7 @@ public class GuideBookDialog : MonoBehaviour, IWaitable
 	 * @param guideBoolId ガイドブックID
 	 * @param canTweet ツイートできるかどうか
 	 */
-	public void SetInfo (DataManager dataManager, int oyajiId, int guideBoolId, bool canTweet)
+	public void SetInfo (DataManager dataManager, int oyajiId, int guideBoolId, bool canTweet = true)
 	{
 		OyajiInfo oyajiInfo = dataManager.GetOyajiInfo (oyajiId);
 

@@ -7,6 +7,11 @@ public class ItemShopScene : AbstractScene {
 		LABORATORY_MENU = 0,
 		MAIN = 1
 	}
+
+	/// 商品の種類です。（アイテム箱のページの種類と同じ）
+	public const int KIND_SUPPLEMENT = 0;	/// サプリ
+	public const int KIND_STONE = 1;		/// いし
+	public const int KIND_OYAJI = 2;		/// おやじ
 	
 	/// ボタンIDの列挙です。
 	private enum Button {

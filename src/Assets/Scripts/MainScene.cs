@@ -74,7 +74,7 @@ public partial class MainScene : AbstractScene, INetworkClient
 	private void SetDrinkButtonState (int activeDrinkId)
 	{
 		for (int i = 0; i < drinkButtons.Length; i++) {
-			drinkButtons [i].ChangeState (i == activeDrinkId ? ButtonObject.State.SELECTED : ButtonObject.State.NORMAL);
+			drinkButtons [i].ChangeState (i == activeDrinkId ? ButtonObject.State.DOWN : ButtonObject.State.UP);
 		}
 	}
 
@@ -221,7 +221,7 @@ public partial class MainScene : AbstractScene, INetworkClient
 			if (triggers != null) {
 				bool isAddTarget = true;
 				foreach (var trigger in triggers) {
-					if (trigger.type == OyajiInfo.Trigger.Type.ACCUMULATE_DAYS) {
+					if (trigger.type == OyajiInfo.Trigger.Type.DAY) {
 						if (trigger.GetVal (0) - 1 > (int)((currentTime - gameData.appStartTime) / 86400000L)) {
 							isAddTarget = false;
 							break;

@@ -68,11 +68,11 @@ public class LaboratoryMenuScene : AbstractScene, INetworkClient
 		switch (responseTag) {
 		case 204010: // ショップ商品一覧
 			{
-				int count = din.ReadInt();
+				int count = din.ReadInt(true);
 				for (int i = 0; i < count; ++i) {
-					string productId = din.ReadUTF8();
-					int productType = din.ReadInt();
-					int productCount = din.ReadInt();
+					string productId = din.ReadUTF8(true);
+					int productType = din.ReadInt(true);
+					int productCount = din.ReadInt(true);
 					ShopProductInfo shopProductInfo = new ShopProductInfo(productId, productType, productCount);
 					dataManager.AddShopProductInfo(shopProductInfo);
 				}
@@ -282,7 +282,7 @@ public class LaboratoryMenuScene : AbstractScene, INetworkClient
 			break;
 		case State.NETWORK_CONNECTION_1:
 			if (networkManager.state != NetworkManager.State.CONNECTING) {
-				if (networkManager.state == NetworkManager.State.SUCCESS) {
+				if (networkManager.state == NetworkManager.State.NONE) {
 					dataManager.SaveShopProductInfo(); // 保存
 					purchaseManager.RequestProductInfos(dataManager.GetShopProductIds());
 					SetNextState(State.NETWORK_CONNECTION_2);
@@ -372,7 +372,7 @@ public class LaboratoryMenuScene : AbstractScene, INetworkClient
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer4");
-			tutorialDialog.SetTutorial(TutorialDialog.Id.LABORATORY, 8, 9, new ButtonObject.EventHandler(ButtonEventHandler));
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_TREE_2, 8, 9, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.LABORATORY_TUTORIAL_MESSAGE_1);

@@ -82,7 +82,7 @@ public class OyajiShopScene : AbstractScene
 		// 基本オブジェクト
 		////////////////////////////////////////////////////
 		// シーンフェード
-		sceneFade = Utils.InstantiatePrefabComponent<FadeObject>(PrefabPath.SCENE_FADE, LayerName.LAYER_1);
+		sceneFade = Utils.InstantiatePrefabComponent<FadeObject>(PrefabConst.SCENE_FADE, LayerConst.LAYER_1);
 		sceneFade.CloseImmediately();
 		StackAutoRelease(sceneFade);
 		debugStep++;
@@ -90,14 +90,14 @@ public class OyajiShopScene : AbstractScene
 		////////////////////////////////////////////////////
 		// タイトル
 		////////////////////////////////////////////////////
-		UnityEngine.GameObject title = Utils.InstantiatePrefab("SceneTitles/LaboratorySceneTitle", LayerName.LAYER_8);
+		UnityEngine.GameObject title = Utils.InstantiatePrefab("SceneTitles/LaboratorySceneTitle", LayerConst.LAYER_8);
 		StackAutoRelease(title);
 		debugStep++;
 				
 		////////////////////////////////////////////////////
 		// メインメニュー
 		////////////////////////////////////////////////////
-		MainMenu mainMenu = Utils.InstantiatePrefabComponent<MainMenu>(PrefabPath.COMMONS + "MainMenu", LayerName.LAYER_6);
+		MainMenu mainMenu = Utils.InstantiatePrefabComponent<MainMenu>(PrefabConst.MAIN_MENU, LayerConst.LAYER_6);
 		mainMenu.SetInfo(dataManager, soundManager);
 		mainMenu.RegisterEventHandler(new MainMenu.EventHandler(MainMenuEventHandler));
 		mainMenu.SetPage(MainMenu.Page.LABORATORY);
@@ -108,8 +108,8 @@ public class OyajiShopScene : AbstractScene
 		// 背景
 		////////////////////////////////////////////////////
 		// 固定
-		UnityEngine.GameObject bg = Utils.InstantiatePrefab(PrefabPath.BG + ImgPath.LABORATORY_BG, LayerName.LAYER_15);
-		bg.renderer.material.mainTexture = Utils.CreateTextureFromImgFile(ImgPath.BG_LABO_01);
+		UnityEngine.GameObject bg = Utils.InstantiatePrefab(PrefabConst.LABORATORY_BG, LayerConst.LAYER_15);
+		bg.renderer.material.mainTexture = Utils.CreateTextureFromImgFile(PathConst.BG_LABO_01);
 		StackAutoRelease(bg);
 		debugStep++;
 						
@@ -117,7 +117,7 @@ public class OyajiShopScene : AbstractScene
 		// おやじ販売画面用オブジェクト
 		////////////////////////////////////////////////////
 		// 「おやじ販売画面」の文字
-		UnityEngine.GameObject oyajiShopTitleObject = Utils.InstantiatePrefab(PrefabPath.SCENE + SceneName.OYAJI_SHOP + "/" + ImgPath.OYAJI_SHOP_TITLE, LayerName.LAYER_10);
+		UnityEngine.GameObject oyajiShopTitleObject = Utils.InstantiatePrefab(PrefabConst.OYAJI_SHOP_TITLE, LayerConst.LAYER_10);
 		StackAutoRelease(oyajiShopTitleObject);
 		debugStep++;
 		
@@ -125,12 +125,12 @@ public class OyajiShopScene : AbstractScene
 		// おやじ販売画面オブジェクト
 		////////////////////////////////////////////////////
 		// ウインドウ（ボタンなし。使用しないタブ周辺ボタン領域はセンサー的に使用する。）
-		GameObject itemWindow = Utils.InstantiatePrefab("OyajiShopScene/ItemWindowNoTab", LayerName.LAYER_10);
+		GameObject itemWindow = Utils.InstantiatePrefab("OyajiShopScene/ItemWindowNoTab", LayerConst.LAYER_10);
 		StackAutoRelease(itemWindow);
 		debugStep++;
 		
 		// スクローラー
-		scroller = Utils.InstantiatePrefabComponent<PageScrollObject>(PrefabPath.COMMONS + CommonSceneObject.ITEM_SCROLLER, LayerName.LAYER_9);
+		scroller = Utils.InstantiatePrefabComponent<PageScrollObject>(PrefabConst.ITEM_SCROLLER, LayerConst.LAYER_9);
 		scroller.RegisterEventHandler(new ScrollObject.EventHandler(ScrollEventHandler));
 		scroller.RegisterEventHandler(new PageScrollObject.EventHandler(PageScrollEventHandler));
 		scroller.transform.Translate(new Vector3(0, SCROLLER_POS_Y, 0));
@@ -138,7 +138,7 @@ public class OyajiShopScene : AbstractScene
 		debugStep++;
 		
 		// ジェスチャー
-		GestureObject gesture = Utils.InstantiatePrefabComponent<GestureObject>(PrefabPath.COMMONS + CommonSceneObject.ITEM_GESTURE, LayerName.LAYER_17);
+		GestureObject gesture = Utils.InstantiatePrefabComponent<GestureObject>(PrefabConst.ITEM_GESTURE, LayerConst.LAYER_17);
 		gesture.RegisterEventHandler(new GestureObject.EventHandler(GestureEventHandler));
 		gesture.transform.Translate(new Vector3(0, SCROLLER_POS_Y, 0));
 		StackAutoRelease(gesture);
@@ -158,7 +158,7 @@ public class OyajiShopScene : AbstractScene
 		debugStep++;
 		
 		// 左矢印ボタン
-		ButtonObject leftArrowButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabPath.SYSTEM_BUTTONS + "LeftArrowButton", LayerName.LAYER_8);
+		ButtonObject leftArrowButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabConst.LEFT_ARROW_BUTTON, LayerConst.LAYER_8);
 		leftArrowButton.transform.Translate(new Vector3(ARROW_POS_X, ARROW_POS_Y, 0));
 		leftArrowButton.id = (int)Button.LEFT;
 		leftArrowButton.RegisterEventHandler(new ButtonObject.EventHandler(ButtonEventHandler));
@@ -166,7 +166,7 @@ public class OyajiShopScene : AbstractScene
 		debugStep++;
 		
 		// 右矢印ボタン
-		ButtonObject rightArrowButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabPath.SYSTEM_BUTTONS + "RightArrowButton", LayerName.LAYER_8);
+		ButtonObject rightArrowButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabConst.RIGHT_ARROW_BUTTON, LayerConst.LAYER_8);
 		rightArrowButton.transform.Translate(new Vector3(gameScreen.requireWidth - ARROW_POS_X, ARROW_POS_Y, 0));
 		rightArrowButton.id = (int)Button.RIGHT;
 		rightArrowButton.RegisterEventHandler(new ButtonObject.EventHandler(ButtonEventHandler));
@@ -174,7 +174,7 @@ public class OyajiShopScene : AbstractScene
 		debugStep++;
 		
 		// ページ情報
-		pageInfo = Utils.InstantiatePrefabComponent<PageInfo>(PrefabPath.COMMONS + CommonSceneObject.PAGE_INFO, LayerName.LAYER_8);
+		pageInfo = Utils.InstantiatePrefabComponent<PageInfo>(PrefabConst.PAGE_INFO, LayerConst.LAYER_8);
 		pageInfo.transform.Translate(new Vector3(0, PAGE_INFO_POS_Y, 0));
 		
 		pageInfo.currentPangNum.SetNumber(currentPageNo + 1);
@@ -183,14 +183,14 @@ public class OyajiShopScene : AbstractScene
 		debugStep++;
 		
 		// ポイントラベル
-		pointLabel = Utils.InstantiatePrefabComponent<PointLabel>(PrefabPath.COMMONS + CommonSceneObject.POINT_LABEL, LayerName.LAYER_8);
+		pointLabel = Utils.InstantiatePrefabComponent<PointLabel>(PrefabConst.POINT_LABEL, LayerConst.LAYER_8);
 		pointLabel.SetInfo(gameData.point);
 		pointLabel.transform.Translate(new Vector3(0, POINT_LABEL_POS_Y, 0));
 		StackAutoRelease(pointLabel);
 		debugStep++;
 		
 		// 戻るボタン
-		ButtonObject backButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabPath.SYSTEM_BUTTONS + CommonSceneObject.BACK_BUTTON, LayerName.LAYER_8);
+		ButtonObject backButton = Utils.InstantiatePrefabComponent<ButtonObject>(PrefabConst.BACK_BUTTON, LayerConst.LAYER_8);
 		backButton.transform.Translate(new Vector3(BACK_BUTTON_POS_X, BACK_BUTTON_POS_Y, 0));
 		backButton.id = (int)Button.BACK;
 		backButton.RegisterEventHandler(new ButtonObject.EventHandler(ButtonEventHandler));
@@ -201,7 +201,7 @@ public class OyajiShopScene : AbstractScene
 		// 共通オブジェクト
 		////////////////////////////////////////////////////
 		// ダイアログフェード
-		dialogFade = Utils.InstantiatePrefabComponent<FadeObject>(PrefabPath.COMMONS + CommonSceneObject.DIALOG_FADE, LayerName.LAYER_5);
+		dialogFade = Utils.InstantiatePrefabComponent<FadeObject>(PrefabConst.DIALOG_FADE, LayerConst.LAYER_5);
 		StackAutoRelease(dialogFade);
 		debugStep++;
 
@@ -217,7 +217,7 @@ public class OyajiShopScene : AbstractScene
 
 	private OyajiPage CreatePrevPage(int pageNo, int totalPageNum, int[] margedIcbIdTable)
 	{
-		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabPath.SCENE + SceneName.OYAJI_SHOP + "/" + CommonSceneObject.OYAJI_PAGE, scroller.target.transform);
+		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabConst.OYAJI_PAGE, scroller.target.transform);
 		page.transform.Translate(-scroller.pageSize, 0, 0);
 		int oyajiPageNo = ((pageNo - 1) + totalPageNum) % totalPageNum;
 		page.SetInfo(dataManager, oyajiPageNo, margedIcbIdTable);
@@ -227,7 +227,7 @@ public class OyajiShopScene : AbstractScene
 	
 	private OyajiPage CreatePage(int pageNo, int totalPageNum, int[] margedIcbIdTable)
 	{
-		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabPath.SCENE + SceneName.OYAJI_SHOP + "/" + CommonSceneObject.OYAJI_PAGE, scroller.target.transform);
+		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabConst.OYAJI_PAGE, scroller.target.transform);
 		page.SetInfo(dataManager, pageNo, margedIcbIdTable);
 		page.RegisterEventHandler(new OyajiPage.EventHandler(PageEventHandler));
 		return page;
@@ -235,7 +235,7 @@ public class OyajiShopScene : AbstractScene
 	
 	private OyajiPage CreateNextPage(int pageNo, int totalPageNum, int[] margedIcbIdTable)
 	{
-		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabPath.SCENE + SceneName.OYAJI_SHOP + "/" + CommonSceneObject.OYAJI_PAGE, scroller.target.transform);
+		OyajiPage page = Utils.InstantiatePrefabComponent<OyajiPage>(PrefabConst.OYAJI_PAGE, scroller.target.transform);
 		page.transform.Translate(scroller.pageSize, 0, 0);
 		int oyajiPageNo = (pageNo + 1) % totalPageNum;
 		page.SetInfo(dataManager, oyajiPageNo, margedIcbIdTable);
@@ -446,7 +446,7 @@ public class OyajiShopScene : AbstractScene
 			dialogFade.Close();
 		   	EnqueueWait(dialogFade);
 			
-			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabPath.COMMONS + CommonSceneObject.SYSTEM_DIALOG, LayerName.LAYER_4);
+			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabConst.SYSTEM_DIALOG, LayerConst.LAYER_4);
 			// 個々のおやじの情報を確認してから購入するか選ぶ
 			List<string> contents = new List<string>();
 			OyajiInfo oyajiInfo = dataManager.GetOyajiInfo(selectedOyajiId);
@@ -458,7 +458,7 @@ public class OyajiShopScene : AbstractScene
 			}
 			
 			systemDialog.SetContents(contents.ToArray());
-			systemDialog.SetButton(PrefabPath.SYSTEM_BUTTONS + CommonSceneObject.BACK_BUTTON, PrefabPath.SYSTEM_BUTTONS + CommonSceneObject.BUY_BUTTON, (int)Button.BACK, (int)Button.BUY, ButtonEventHandler);
+			systemDialog.SetButton(PrefabConst.BACK_BUTTON, PrefabConst.BUY_BUTTON, (int)Button.BACK, (int)Button.BUY, ButtonEventHandler);
 			systemDialog.Open();
 		   	EnqueueWait(systemDialog);
 		
@@ -521,9 +521,9 @@ public class OyajiShopScene : AbstractScene
 			break;
 				
 		case State.NO_POINT_MESSAGE_INIT:
-			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabPath.COMMONS + CommonSceneObject.SYSTEM_DIALOG, LayerName.LAYER_4);
+			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabConst.SYSTEM_DIALOG, LayerConst.LAYER_4);
 			systemDialog.SetContents(StringConst.NO_POINT_MESSAGE);
-			systemDialog.SetButton(null, PrefabPath.SYSTEM_BUTTONS + CommonSceneObject.CLOSE_BUTTON, 0, (int)Button.CLOSE, ButtonEventHandler);
+			systemDialog.SetButton(null, PrefabConst.CLOSE_BUTTON, 0, (int)Button.CLOSE, ButtonEventHandler);
 			systemDialog.Open();
 		  	EnqueueWait(systemDialog);
 		
@@ -550,9 +550,9 @@ public class OyajiShopScene : AbstractScene
 			break;
 
 		case State.MAX_OYAJI_MESSAGE_INIT:
-			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabPath.COMMONS + CommonSceneObject.SYSTEM_DIALOG, LayerName.LAYER_4);
+			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>(PrefabConst.SYSTEM_DIALOG, LayerConst.LAYER_4);
 			systemDialog.SetContents(StringConst.MAX_ITEM_MESSAGE);
-			systemDialog.SetButton(null, PrefabPath.SYSTEM_BUTTONS + CommonSceneObject.CLOSE_BUTTON, 0, (int)Button.CLOSE, ButtonEventHandler);
+			systemDialog.SetButton(null, PrefabConst.CLOSE_BUTTON, 0, (int)Button.CLOSE, ButtonEventHandler);
 			systemDialog.Open();
 		  	EnqueueWait(systemDialog);
 		

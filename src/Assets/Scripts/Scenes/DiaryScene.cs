@@ -514,7 +514,7 @@ public class DiaryScene : AbstractScene, INetworkClient
 		case State.NETWORK_CONNECTION:
 			if (networkManager.state != NetworkManager.State.CONNECTING) {
 				switch (networkManager.state) {
-				case NetworkManager.State.FINISHED:
+				case NetworkManager.State.NONE:
 					SetNextState(State.ASSET_BUNDLE_CREATE);
 					break;
 
@@ -682,6 +682,7 @@ public class DiaryScene : AbstractScene, INetworkClient
 			break;
 
 		case State.TWEET_CONFIRM_INIT:
+			{
 			twitterFade.Close();
 			EnqueueWait(twitterFade);
 			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>("Commons/SystemDialog", "Layers/Layer2");
@@ -703,6 +704,7 @@ public class DiaryScene : AbstractScene, INetworkClient
 			EnqueueWait(systemDialog);
 			SetNextState(State.TWEET_CONFIRM);
 			break;
+			}
 
 		case State.TWEET_CONFIRM:
 			switch (touched) {
@@ -891,7 +893,7 @@ public class DiaryScene : AbstractScene, INetworkClient
 			if (exitAdAPIManager.networkState != ExitAdAPIManager.NetworkState.CONNECTING) {
 				networkManager.FinishNetworkAnime();
 				switch (exitAdAPIManager.networkState) {
-				case ExitAdAPIManager.NetworkState.FINISHED:
+				case ExitAdAPIManager.NetworkState.IDLE:
 					exitAdAPIManager.ShowExitAd();
 					SetNextState(State.CHANGE_SCENE);
 					break;

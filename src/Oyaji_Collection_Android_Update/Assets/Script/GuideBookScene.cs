@@ -813,7 +813,7 @@ public class GuideBookScene : AbstractScene {
       case State.EXIT_AD_API:
         if (exitAdAPIManager.networkState != ExitAdAPIManager.NetworkState.CONNECTING) {
           networkManager.FinishNetworkAnime();
-          if (exitAdAPIManager.networkState == ExitAdAPIManager.NetworkState.SUCCESS) {
+          if (exitAdAPIManager.networkState == ExitAdAPIManager.NetworkState.IDLE) {
             exitAdAPIManager.ShowExitAd();
             SetNextState(State.CHANGE_SCENE);
           } else {

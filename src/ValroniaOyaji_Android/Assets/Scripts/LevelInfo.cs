@@ -173,6 +173,7 @@ public class LevelInfo
         public const int TYPE_GET_SUPPLEMENT = 6;
         public const int TYPE_GET_STONE = 7;
         public const int TYPE_GET_POINT = 8;
+        public const int TYPE_CREATE_DROP_BONUS = 9;
 
         private int _type;
         private int _val;

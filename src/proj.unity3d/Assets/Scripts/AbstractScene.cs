@@ -109,7 +109,7 @@ public abstract class AbstractScene
             case ButtonObject.TouchEvent.BEGAN:
                 break;
 
-            case ButtonObject.TouchEvent.CANCELED:
+            case ButtonObject.TouchEvent.CNACELED:
                 break;
 
             case ButtonObject.TouchEvent.ENDED:

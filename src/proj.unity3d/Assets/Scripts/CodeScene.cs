@@ -217,7 +217,7 @@ public class CodeScene : AbstractScene, INetworkClient
             case ButtonObject.TouchEvent.BEGAN:
                 break;
 
-            case ButtonObject.TouchEvent.CANCELED:
+            case ButtonObject.TouchEvent.CNACELED:
                 break;
 
             case ButtonObject.TouchEvent.ENDED:
@@ -349,7 +349,7 @@ public class CodeScene : AbstractScene, INetworkClient
                 {
                     networkManager.FinishNetworkAnime();
 
-                    if (networkManager.state == global::NetworkManager.State.CONNECTED)
+                    if (networkManager.state == global::NetworkManager.State.NONE)
                     {
                         //成功
                         if (this.resutl is true)

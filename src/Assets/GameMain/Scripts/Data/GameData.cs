@@ -37,6 +37,15 @@ public class GameData {
 	public const int QUEST_STATE_UNLOCKED = 1;
 	public const int QUEST_STATE_CLEARED = 2;
 
+	// オヤジ水を作成していない時のID
+	public const int DRINK_ID_NONE = -1;
+
+	// ドロップボーナスがない時のID
+	public const int DROP_BONUS_ID_NONE = -1;
+
+	// しせつにっきチュートリアル２を始めるクエストのID
+	public const int TUTORIAL_DIARY_2_QUEST_ID = 21;
+
 	// 書き出すゲームデータのファイル名
 	private const string GAME_DATA_FILE = "savedata";
 

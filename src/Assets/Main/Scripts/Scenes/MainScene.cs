@@ -21,7 +21,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			if(!sceneManager.IsUnloading){
 				sceneFade.Open(true);
 				EnqueueWait(sceneFade);
-				if(gameData.IsFinishedTutorial(GameData.TUTORIAL_MAIN_ID)){
+				if(gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_INTRO)){
 					if(gameData.HaveNewDiaryHint()
 						&& Utils.random.Next(HINT_BANNER_DISPLAY_RATE) < HINT_BANNER_DISPLAY_RATE){
 						hintBannerManager.SetEnabeld(true);
@@ -59,11 +59,11 @@ public partial class MainScene : AbstractScene, INetworkClient {
 					SetAllButtonColliderEnabled(false);
 					SetNextState(State.GET_NEW_PACKAGE_INIT);
 				}
-				else if(!gameData.IsFinishedTutorial(GameData.TUTORIAL_TWEET_ID)
-					&& gameData.IsFinishedTutorial(GameData.TUTORIAL_DIARY_1_ID)){
+				else if(!gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_TWEET)
+					&& gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_DIARY_1)){
 					SetNextState(State.TWEET_TUTORIAL_MESSAGE_1_INIT);
 				}
-				else if(!gameData.IsFinishedTutorial(GameData.TUTORIAL_DIARY_2_ID)
+				else if(!gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_DIARY_2)
 					&& gameData.GetQuestState(GameData.TUTORIAL_DIARY_2_QUEST_ID) == 2){
 					SetNextState(State.DIARY_TUTORIAL_2_MESSAGE_1_INIT);
 				}
@@ -74,7 +74,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				}
 				else{
 					soundManager.PlayBgmJgl(BgmJglId.BGM_MAIN, false);
-					if(!gameData.canCreateTreeOyaji && gameData.IsFinishedTutorial(GameData.TUTORIAL_FLOOR_CREATE_TERM_ID)){
+					if(!gameData.canCreateTreeOyaji && gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_TREE)){
 						gameData.canCreateTreeOyaji = true;
 						gameData.Save();
 					}
@@ -142,20 +142,20 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			treeDeadPositionQueue = WaitTreeDead(treeDeadPositionQueue, false, false);
 			if(statusChanged){
 				title.SetCurrentNum(gameData.GetOyajiNum());
-				if(gameData.IsFinishedTutorial(GameData.TUTORIAL_COLLECT_ID)) {
+				if(gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_ITEM)) {
 					gameData.Save();
 				}
 			}
 			bool isFirstOyajiMessageEnable = false;
 			bool isFirstFlowerMessageEnable = false;
 			bool isFirstSickMessageEnable = false;
-			if(!gameData.IsFinishedTutorial(GameData.TUTORIAL_COLLECT_ID)) {
+			if(!gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_ITEM)) {
 				isFirstOyajiMessageEnable = gameData.GetOyajiNum() > 0;
 			}
-			if(!gameData.IsFinishedTutorial(GameData.TUTORIAL_FLOWER_ID)) {
+			if(!gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_FLOWER)) {
 				isFirstFlowerMessageEnable = gameData.GetFlowerNum() > 0;
 			}
-			if(!gameData.IsFinishedTutorial(GameData.TUTORIAL_SICK_ID)) {
+			if(!gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_SICK)) {
 				isFirstSickMessageEnable = gameData.GetSickNum() > 0;
 			}
 			if(nextScene != null){
@@ -407,13 +407,13 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				}else {
 					SupplementInfo supplement = GetActiveSupplement(0, currentTime);
 					if(supplement != null){
-						gameData.nextBirthBabyTime = currentTime + (long)(drinkInfo.birthTime * supplement.GetVal(GameData.SUPPLEMENT_USE_POSITION_TIME));
+						gameData.nextBirthBabyTime = currentTime + (long)(drinkInfo.birthTime * supplement.GetVal(SupplementInfo.GROWTH_VAL_DRINK_TIME_COEFFICIENT));
 					}else{
 						gameData.nextBirthBabyTime = currentTime + drinkInfo.birthTime;
 					}
 				}
 				gameData.drinkId = selectedDrinkId;
-				if(gameData.IsFinishedTutorial(GameData.TUTORIAL_COLLECT_ID)) {
+				if(gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_ITEM)) {
 					gameData.Save();
 				}
 				dialogFade.Open(true);
@@ -502,8 +502,8 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			while(selectedFloorPositionQueue.Count > 0){
 				int position = selectedFloorPositionQueue.Dequeue();
 				int oyajiId = oyajiManager.CollectFloorOyaji(position);
-				bool isDeadOyaji = (gameData.GetFloorState(position).type == GameData.POSITION_TYPE_OYAJI_DEAD);
-				bool isSickOyaji = (gameData.GetFloorState(position).type == GameData.POSITION_TYPE_OYAJI_SICK);
+				bool isDeadOyaji = (gameData.GetFloorState(position).type == GameData.PositionState.TYPE_DEAD);
+				bool isSickOyaji = (gameData.GetFloorState(position).type == GameData.PositionState.TYPE_SICK);
 				if(isDeadOyaji){
 					soundManager.PlaySeVo(GetDeadSe(), false);
 				}
@@ -531,8 +531,8 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			while(selectedTreePotisionQueue.Count > 0){
 				int position = selectedTreePotisionQueue.Dequeue();
 				int oyajiId = oyajiManager.CollectTreeOyaji(position);
-				bool isDeadOyaji = (gameData.GetTreeState(position).type == GameData.POSITION_TYPE_OYAJI_DEAD);
-				bool isSickOyaji = (gameData.GetTreeState(position).type == GameData.POSITION_TYPE_OYAJI_SICK);
+				bool isDeadOyaji = (gameData.GetTreeState(position).type == GameData.PositionState.TYPE_DEAD);
+				bool isSickOyaji = (gameData.GetTreeState(position).type == GameData.PositionState.TYPE_SICK);
 				if(isDeadOyaji){
 					soundManager.PlaySeVo(GetDeadSe(), false);
 				}
@@ -668,7 +668,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				LevelInfo currentLevelInfo = dataManager.GetLevelInfo(gameData.level);
 				StoneInfo activeStone = GetActiveStone(6, currentTime);
 				if(activeStone != null){
-					gameData.sickStartTime = currentTime + (long)(currentLevelInfo.sickTime * activeStone.GetVal(GameData.STONE_USE_POSITION_TIME));
+					gameData.sickStartTime = currentTime + (long)(currentLevelInfo.sickTime * activeStone.GetVal(StoneInfo.GERM_VAL_SICK_TIME_COEFFICIENT));
 				} else {
 					gameData.sickStartTime = currentTime + currentLevelInfo.sickTime;
 				}
@@ -816,7 +816,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			if(levelInfo.GetBonusNum() > 0){
 				bonusIndex = 0;
 				while(bonusIndex < levelInfo.GetBonusNum()
-					&& levelInfo.GetBonus(bonusIndex).type == LevelInfo.Bonus.BONUS_TYPE_CREATE_DROP_BONUS) {
+					&& levelInfo.GetBonus(bonusIndex).type == LevelInfo.Bonus.TYPE_CREATE_DROP_BONUS) {
 					bonusIndex++;
 				}
 				if(bonusIndex == levelInfo.GetBonusNum()){
@@ -859,49 +859,49 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			LevelInfo.Bonus bonus = levelInfo.GetBonus(bonusIndex);
 			systemDialog = Utils.InstantiatePrefabComponent<SystemDialog>("Commons/SystemDialog", "Layers/Layer9");
 			contents = null;
-			if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_OPEN_CAGE){
-				gameData.SetCageKitState(bonus.val, GameData.PACKAGE_KIT_STATE_NEW);
+			if(bonus.type == LevelInfo.Bonus.TYPE_UNLOCK_CAGE){
+				gameData.SetCageKitState(bonus.val, GameData.KIT_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 				contents = StringConst.LEVEL_UP_BONUS_UNLOCK_CAGE;
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_OPEN_FLOOR){
-				gameData.SetFloorKitState(bonus.val, GameData.PACKAGE_KIT_STATE_NEW);
+			else if(bonus.type == LevelInfo.Bonus.TYPE_UNLOCK_FLOOR){
+				gameData.SetFloorKitState(bonus.val, GameData.KIT_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 				contents = StringConst.LEVEL_UP_BONUS_UNLOCK_FLOOR;
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_OPEN_TREE){
-				gameData.SetTreeKitState(bonus.val, GameData.PACKAGE_KIT_STATE_NEW);
+			else if(bonus.type == LevelInfo.Bonus.TYPE_UNLOCK_TREE){
+				gameData.SetTreeKitState(bonus.val, GameData.KIT_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 				contents = StringConst.LEVEL_UP_BONUS_UNLOCK_TREE;
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_OPEN_SUPPLEMENT){
-				gameData.SetSupplementState(bonus.val, GameData.SUPLEMENT_STATE_UNLOCKED);
+			else if(bonus.type == LevelInfo.Bonus.TYPE_UNLOCK_SUPPLEMENT){
+				gameData.SetSupplementState(bonus.val, GameData.ITEM_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 				contents = StringConst.LEVEL_UP_BONUS_UNLOCK_SUPPLEMENT;
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_OPEN_STONE){
-				gameData.SetStoneState(bonus.val, GameData.STONE_STATE_UNLOCKED);
+			else if(bonus.type == LevelInfo.Bonus.TYPE_UNLOCK_STONE){
+				gameData.SetStoneState(bonus.val, GameData.ITEM_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 				contents = StringConst.LEVEL_UP_BONUS_UNLOCK_STONE;
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_GET_SUPPLEMENT){
+			else if(bonus.type == LevelInfo.Bonus.TYPE_GET_SUPPLEMENT){
 				gameData.SetSupplementStockNum(bonus.val, gameData.GetSupplementStockNum(bonus.val) + 1);
 				contents = (string[])StringConst.LEVEL_UP_BONUS_GET_ITEM.Clone();
 				contents[1] = string.Format(contents[1], dataManager.GetSupplementInfo(bonus.val).name);
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_GET_STONE){
+			else if(bonus.type == LevelInfo.Bonus.TYPE_GET_STONE){
 				gameData.SetStoneStockNum(bonus.val, gameData.GetStoneStockNum(bonus.val) + 1);
 				contents = (string[])StringConst.LEVEL_UP_BONUS_GET_ITEM.Clone();
 				contents[1] = string.Format(contents[1], dataManager.GetStoneInfo(bonus.val).name);
 				systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
 			}
-			else if(bonus.type == LevelInfo.Bonus.BONUS_TYPE_GET_POINT){
+			else if(bonus.type == LevelInfo.Bonus.TYPE_GET_POINT){
 				gameData.point += bonus.val;
 				addPoint += bonus.val;
 				contents = (string[])StringConst.LEVEL_UP_BONUS_GET_POINT.Clone();
@@ -923,7 +923,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				soundManager.PlaySeVo(SeVoId.SE_OK, false);
 				bonusIndex++;
 				while(bonusIndex < levelInfo.GetBonusNum()
-					&& levelInfo.GetBonus(bonusIndex).type == LevelInfo.Bonus.BONUS_TYPE_CREATE_DROP_BONUS) {
+					&& levelInfo.GetBonus(bonusIndex).type == LevelInfo.Bonus.TYPE_CREATE_DROP_BONUS) {
 					bonusIndex++;
 				}
 				if(bonusIndex == levelInfo.GetBonusNum()){
@@ -1220,8 +1220,8 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				else{
 					oyajiManager.mode = OyajiManager.Mode.MAIN;
 					oyajiManager.RestartMotion();
-					if(diaryId == GameData.TUTORIAL_DIARY_1_DIARY_ID
-						&& !gameData.IsFinishedTutorial(GameData.TUTORIAL_DIARY_1_ID)){
+					if(diaryId == TutorialConst.DIARY_TUTORIAL_1_TRIGGER_DIARY_ID
+						&& !gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_DIARY_1)){
 						SetNextState(State.DIARY_TUTORIAL_1_MESSAGE_1_INIT);
 					}
 					else{
@@ -1249,10 +1249,10 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			
 		case State.NETWORK_CONNECTION:
 			if(networkManager.state != NetworkManager.State.CONNECTING){
-				if(networkManager.state == NetworkManager.State.SUCCESSED){
+				if(networkManager.state == NetworkManager.State.NONE){
 					SetNextState(State.ASSET_BUNDLE_CREATE);
 				}else{
-					gameData.SetDiaryState(currentDiaryEventInfoList[0].id, GameData.DIARY_STATE_ERROR);
+					gameData.SetDiaryState(currentDiaryEventInfoList[0].id, GameData.DIARY_STATE_NEW);
 					mainMenu.SetDiaryNewMarkFlg(true);
 					networkManager.FinishNetworkAnime();
 					dialogFade.Open(true);
@@ -1739,9 +1739,9 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				soundManager.PlaySeVo(SeVoId.SE_OK, false);
 				int typeInSlot;
 				if(itemBoxType == ItemShopScene.KIND_SUPPLEMENT){
-					typeInSlot = GameData.ITEM_SLOT_STATE_TYPE_SUPPLEMENT;
+					typeInSlot = GameData.ItemSlotState.TYPE_SUPPLEMENT;
 				}else{
-					typeInSlot = GameData.ITEM_SLOT_STATE_TYPE_STONE;
+					typeInSlot = GameData.ItemSlotState.TYPE_STONE;
 				}
 				int slotIndex = GetItemSlotIndex(typeInSlot, selectedItemBoxItemId);
 				RemoveItemSLotState(slotIndex);
@@ -1905,21 +1905,21 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			string[] messages;
 			if(itemBoxType == ItemShopScene.KIND_SUPPLEMENT){
 				SupplementInfo supplementInfo = dataManager.GetSupplementInfo(selectedItemBoxItemId);
-				if(supplementInfo.type == GameData.SUPPLEMENT_TYPE_SPEED){
+				if(supplementInfo.type == SupplementInfo.EFFECT_TYPE_GROWTH){
 					messages = StringConst.SAME_EFFECT_TYPE_SUPPLEMENT_MESSAGE_1;
-				}else if(supplementInfo.type == GameData.SUPPLEMENT_TYPE_TIME){
+				}else if(supplementInfo.type == SupplementInfo.EFFECT_TYPE_RARE){
 					messages = StringConst.SAME_EFFECT_TYPE_SUPPLEMENT_MESSAGE_2;
 				}else{
 					messages = StringConst.SAME_EFFECT_TYPE_SUPPLEMENT_MESSAGE_3;
 				}
 			}else{
 				StoneInfo stoneInfo = dataManager.GetStoneInfo(selectedItemBoxItemId);
-				if(stoneInfo.type == GameData.STONE_TYPE_TIME_EXTEND_DROPBONUS){
+				if(stoneInfo.type == StoneInfo.EFFECT_TYPE_TEMPERATURE){
 					messages = StringConst.SAME_EFFECT_TYPE_STONE_MESSAGE_1;
 				}
-				else if(stoneInfo.type == GameData.STONE_TYPE_TIME_EXTEND_SUPPLEMENT){
+				else if(stoneInfo.type == StoneInfo.EFFECT_TYPE_HUMIDITY){
 					messages = StringConst.SAME_EFFECT_TYPE_STONE_MESSAGE_2;
-				}else if(stoneInfo.type == GameData.STONE_TYPE_TIME_EXTEND_SICK){
+				}else if(stoneInfo.type == StoneInfo.EFFECT_TYPE_TIME){
 					messages = StringConst.SAME_EFFECT_TYPE_STONE_MESSAGE_3;
 				}else{
 					messages = StringConst.SAME_EFFECT_TYPE_STONE_MESSAGE_4;
@@ -1944,10 +1944,10 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				int typeInItem;
 				int type;
 				if(itemBoxType == ItemShopScene.KIND_SUPPLEMENT){
-					typeInItem = GameData.ITEM_SLOT_STATE_TYPE_SUPPLEMENT;
+					typeInItem = GameData.ItemSlotState.TYPE_SUPPLEMENT;
 					type = dataManager.GetSupplementInfo(selectedItemBoxItemId).type;
 				}else{
-					typeInItem = GameData.ITEM_SLOT_STATE_TYPE_STONE;
+					typeInItem = GameData.ItemSlotState.TYPE_STONE;
 					type = dataManager.GetStoneInfo(selectedItemBoxItemId).type;
 				}
 				int slotIndexWithEffectType = GetItemSlotIndexWithEffectType(typeInItem, type);
@@ -2075,12 +2075,12 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			contents = null;
 			if(newPackageInfo.unlockType == 0){
 				contents = StringConst.NEW_PACKAGE_UNLOCK_FLOOR;
-				gameData.SetFloorKitState(newPackageInfo.unlockId, GameData.PACKAGE_KIT_STATE_NEW);
+				gameData.SetFloorKitState(newPackageInfo.unlockId, GameData.KIT_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 			}
 			else if(newPackageInfo.unlockType == 1){
 				contents = StringConst.NEW_PACKAGE_UNLOCK_TREE;
-				gameData.SetTreeKitState(newPackageInfo.unlockId, GameData.PACKAGE_KIT_STATE_NEW);
+				gameData.SetTreeKitState(newPackageInfo.unlockId, GameData.KIT_STATE_NEW);
 				mainMenu.SetLaboratoryNewMarkFlg(true);
 			}
 			systemDialog.SetContents(contents, PINCH_MOVE_THRESHOLD, PINCH_MOVE_THRESHOLD);
@@ -2118,7 +2118,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			
 		case State.GET_NEW_QUEST_INIT:
 			int questId = newQuestIdQueue.Dequeue();
-			gameData.SetQuestState(questId, GameData.QUEST_STATE_ACTIVE);
+			gameData.SetQuestState(questId, GameData.QUEST_STATE_UNLOCKED);
 			if(dialogFade.IsOpened()){
 				dialogFade.Close();
 				EnqueueWait(dialogFade);
@@ -2217,37 +2217,37 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			case Button.CLOSE:
 				soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 				int currentQuestId = clearQuestIdQueue.Peek();
-				gameData.SetQuestState(currentQuestId, GameData.QUEST_STATE_CLEARD);
+				gameData.SetQuestState(currentQuestId, GameData.QUEST_STATE_CLEARED);
 				QuestInfo questInfo = dataManager.GetQuestInfo(currentQuestId);
 				foreach(QuestInfo.Reward reward in questInfo.GetRewards()){
-					if(reward.type == GameData.PACKAGE_TYPE_CAGE) {
-						gameData.SetCageKitState(reward.val, GameData.PACKAGE_KIT_STATE_NEW);
+					if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_CAGE) {
+						gameData.SetCageKitState(reward.val, GameData.KIT_STATE_NEW);
 						mainMenu.SetLaboratoryNewMarkFlg(true);
 					}
-				   else if(reward.type == GameData.PACKAGE_TYPE_FLOOR) {
-						gameData.SetFloorKitState(reward.val, GameData.PACKAGE_KIT_STATE_NEW);
+				   else if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_FLOOR) {
+						gameData.SetFloorKitState(reward.val, GameData.KIT_STATE_NEW);
 						mainMenu.SetLaboratoryNewMarkFlg(true);
-				   }else if(reward.type == GameData.PACKAGE_TYPE_TREE) {
-						gameData.SetTreeKitState(reward.val, GameData.PACKAGE_KIT_STATE_NEW);
+				   }else if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_TREE) {
+						gameData.SetTreeKitState(reward.val, GameData.KIT_STATE_NEW);
 						mainMenu.SetLaboratoryNewMarkFlg(true);
-					}else if(reward.type == GameData.REWARD_TYPE_SUPPLEMENT) {
-						gameData.SetSupplementState(reward.val, GameData.SUPLEMENT_STATE_UNLOCKED);
+					}else if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_SUPPLEMENT) {
+						gameData.SetSupplementState(reward.val, GameData.ITEM_STATE_NEW);
 						mainMenu.SetLaboratoryNewMarkFlg(true);
-					}else if(reward.type == GameData.REWARD_TYPE_STONE) {
-						gameData.SetStoneState(reward.val, GameData.STONE_STATE_UNLOCKED);
+					}else if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_STONE) {
+						gameData.SetStoneState(reward.val, GameData.ITEM_STATE_NEW);
 						mainMenu.SetLaboratoryNewMarkFlg(true);
-					}else if(reward.type == GameData.REWARD_TYPE_HINT) {
-						if(gameData.GetDiaryState(reward.val) == GameData.DIARY_STATE_LOCK) {
+					}else if(reward.type == QuestInfo.Reward.TYPE_UNLOCK_HINT) {
+						if(gameData.GetDiaryState(reward.val) == GameData.DIARY_STATE_LOCKED) {
 							gameData.SetDiaryState(reward.val, GameData.DIARY_STATE_UNLOCKED);
 							mainMenu.SetDiaryNewMarkFlg(true);
 						}else {
 							Debug.LogError("quest reward error. can't unlock hint.");
 						}
-					}else if(reward.type == GameData.REWARD_TYPE_SUPPLEMENT_STOCK) {
+					}else if(reward.type == QuestInfo.Reward.TYPE_GET_SUPPLEMENT) {
 						gameData.SetSupplementStockNum(reward.val, gameData.GetSupplementStockNum(reward.val) + 1);
-						}else if(reward.type == GameData.REWARD_TYPE_STONE_STOCK) {
+						}else if(reward.type == QuestInfo.Reward.TYPE_GET_STONE) {
 						gameData.SetStoneStockNum(reward.val, gameData.GetStoneStockNum(reward.val) + 1);
-					}else if(reward.type == GameData.REWARD_TYPE_POINT) {
+					}else if(reward.type == QuestInfo.Reward.TYPE_GET_POINT) {
 						gameData.point += reward.val;
 						addPoint += reward.val;
 					}
@@ -2272,8 +2272,8 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				
 			case Button.CLOSE:
 				int clearedQuestId = clearQuestIdQueue.Dequeue();
-				if(clearedQuestId == GameData.TUTORIAL_FLOOR_CREATE_ID
-					&& !gameData.IsFinishedTutorial(GameData.TUTORIAL_FLOOR_CREATE_TERM_ID)){
+				if(clearedQuestId == TutorialConst.TREE_TUTORIAL_TRIGGER_QUEST_ID
+					&& !gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_TREE)){
 					SetAllButtonColliderEnabled(false);
 					Utils.Destroy(systemDialog);
 					SetNextState(State.TREE_TUTORIAL_MESSAGE_1_INIT);
@@ -2342,7 +2342,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_1);
@@ -2403,7 +2403,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_2, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_2);
@@ -2499,7 +2499,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.INTRO_TUTORIAL_MESSAGE_3_INIT:
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 2, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_3, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_3);
@@ -2530,7 +2530,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.INTRO_TUTORIAL_MESSAGE_4_INIT:
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 3, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_4, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			MoveDrinkButtons("Layers/Layer9");
@@ -2567,7 +2567,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.INTRO_TUTORIAL_MESSAGE_5_INIT:
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 4, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_5, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			MoveLayer(levelPanel.transform, "Layers/Layer9");
@@ -2673,7 +2673,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 5, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_6, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_6);
@@ -2739,7 +2739,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				collectModeFade.OpenImmediately();
 				tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 				tutorialDialog.SetTutorial(
-					GameData.TUTORIAL_INTRO_PAGE_INDEX + 6, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+					TutorialConst.TUTORIAL_MESSAGE_INTRO_7, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 				tutorialDialog.Open();
 				EnqueueWait(tutorialDialog);
 				SetNextState(State.INTRO_TUTORIAL_MESSAGE_7);
@@ -2887,7 +2887,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 7, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_8, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_8);
@@ -2919,7 +2919,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 8, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_9, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			tutorialCursor = Utils.InstantiatePrefabComponent<TutorialCursor>("Commons/TutorialCursor", "Layers/Layer11");
@@ -2954,7 +2954,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.INTRO_TUTORIAL_MESSAGE_10_INIT:
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 9, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_10, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			tutorialCursor = Utils.InstantiatePrefabComponent<TutorialCursor>("Commons/TutorialCursor", "Layers/Layer11");
@@ -2993,7 +2993,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.INTRO_TUTORIAL_MESSAGE_FINAL_INIT:
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_INTRO_PAGE_INDEX + 10, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_INTRO_11, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.INTRO_TUTORIAL_MESSAGE_FINAL);
@@ -3009,8 +3009,8 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				}
 				else{
 					isTutorial = false;
-					gameData.SetFinishedTutorial(GameData.TUTORIAL_MAIN_ID);
-					gameData.SetDiaryState(0, GameData.DIARY_STATE_CLEARED);
+					gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_INTRO);
+					gameData.SetDiaryState(0, GameData.DIARY_STATE_UNLOCKED);
 					gameData.Save();
 					Utils.Destroy(tutorialDialog);
 					SetNextState(State.MAIN_INIT);
@@ -3028,7 +3028,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			soundManager.PlayBgmJgl(BgmJglId.BGM_MAIN, false);
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_DIARY_1_PAGE_INDEX, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_DIARY_1_1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.DIARY_TUTORIAL_1_MESSAGE_1);
@@ -3043,7 +3043,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 					tutorialDialog.NextPage();
 				}
 				else{
-					gameData.SetFinishedTutorial(GameData.TUTORIAL_DIARY_1_ID);
+					gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_DIARY_1);
 					gameData.Save();
 					Utils.Destroy(tutorialDialog);
 					SetNextState(State.TWEET_TUTORIAL_MESSAGE_1_INIT);
@@ -3063,7 +3063,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_DIARY_2_PAGE_INDEX,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_DIARY_2_1,
 				(int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
@@ -3136,7 +3136,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_DIARY_2_PAGE_INDEX + 1,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_DIARY_2_2,
 				(int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
@@ -3281,7 +3281,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			oyajiManager.SetFloorShadowRendererEnabled(1, true);
 			oyajiManager.SortOyajis();
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_DIARY_2_PAGE_INDEX + 2,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_DIARY_2_3,
 				(int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
@@ -3414,50 +3414,50 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			Utils.Destroy(oyajiManager);
 			oyajiManager = CreateOyajiManager(cageInfo);
 			Utils.Destroy(guideBookDialog);
-			gameData.SetFinishedTutorial(GameData.TUTORIAL_DIARY_2_ID);
-			gameData.SetDiaryState(GameData.TUTORIAL_DIARY_2_DIARY_ID, GameData.DIARY_STATE_CLEARED);
+			gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_DIARY_2);
+			gameData.SetDiaryState(TutorialConst.DIARY_TUTORIAL_DIARY_ID, GameData.DIARY_STATE_UNLOCKED);
 			gameData.skipStayTimeDiaryEventFlg = false;
 			gameData.Save();
 			if(gameData.GetOyajiNum() > 0){
 				for(int i = 0; i < cageInfo.floorSize; i++){
 					GameData.PositionState positionState = gameData.GetFloorState(i);
-					if(positionState.type == GameData.POSITION_TYPE_BABY){
+					if(positionState.type == GameData.PositionState.TYPE_BABY){
 						OyajiObject oyajiObject = CreateBabyObject(positionState.babyId);
 						oyajiManager.SetFloorOyaji(i, oyajiObject, true, true, true);
 					}
-					else if(positionState.type == GameData.POSITION_TYPE_OYAJI || positionState.type == GameData.POSITION_TYPE_OYAJI_SICK){
+					else if(positionState.type == GameData.PositionState.TYPE_ADULT || positionState.type == GameData.PositionState.TYPE_SICK){
 						OyajiObject oyajiObject = CreateOyajiObject(positionState.val);
 						oyajiManager.SetFloorOyaji(i, oyajiObject, true, true, true);
-						if(positionState.type == GameData.POSITION_TYPE_OYAJI_SICK){
+						if(positionState.type == GameData.PositionState.TYPE_SICK){
 							oyajiManager.SetFloorSickEffect(i);
 						}
 					}
-					else if(positionState.type == GameData.POSITION_TYPE_FLOWER){
+					else if(positionState.type == GameData.PositionState.TYPE_DEAD){
 						OyajiInfo oyajiInfo = dataManager.GetOyajiInfo(positionState.val);
 						OyajiObject oyajiObject = CreateFlowerObject(oyajiInfo.flowerId);
 						oyajiManager.SetFloorOyaji(i, oyajiObject, true, true, true);
 					}
-					else if(positionState.type == GameData.POSITION_TYPE_BONUS_ITEM){
+					else if(positionState.type == GameData.PositionState.TYPE_DROP_BONUS){
 						dropBonusManager.SetFloorDropBonus(i, false);
 					}
 				}
 				for(int i = 0; i < GetTreeSize(); i++){
 					GameData.PositionState positionState = gameData.GetTreeState(i);
-					if(positionState.type == GameData.POSITION_TYPE_BABY){
+					if(positionState.type == GameData.PositionState.TYPE_BABY){
 						OyajiObject oyajiObject = CreateBabyObject(positionState.babyId);
 						oyajiManager.SetTreeOyaji(i, oyajiObject, true, true, true);
-					}else if(positionState.type == GameData.POSITION_TYPE_OYAJI || positionState.type == GameData.POSITION_TYPE_OYAJI_SICK){
+					}else if(positionState.type == GameData.PositionState.TYPE_ADULT || positionState.type == GameData.PositionState.TYPE_SICK){
 						OyajiObject oyajiObject = CreateOyajiObject(positionState.val);
 						oyajiManager.SetTreeOyaji(i, oyajiObject, true, true, true);
-						if(positionState.type == GameData.POSITION_TYPE_OYAJI_SICK){
+						if(positionState.type == GameData.PositionState.TYPE_SICK){
 							oyajiManager.SetTreeSickEffect(i);
 						}
-					}else if(positionState.type == GameData.POSITION_TYPE_FLOWER){
+					}else if(positionState.type == GameData.PositionState.TYPE_DEAD){
 						OyajiInfo oyajiInfo = dataManager.GetOyajiInfo(positionState.val);
 						OyajiObject oyajiObject = CreateFlowerObject(oyajiInfo.flowerId);
 						oyajiManager.SetTreeOyaji(i, oyajiObject, true, true, true);
 					}
-					else if(positionState.type == GameData.POSITION_TYPE_BONUS_ITEM){
+					else if(positionState.type == GameData.PositionState.TYPE_DROP_BONUS){
 						dropBonusManager.SetTreeDropBonus(i, false);
 					}
 				}
@@ -3470,7 +3470,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			soundManager.PlayBgmJgl(BgmJglId.BGM_MAIN, false);
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_FLOOR_CREATE_PAGE_INDEX, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_TREE_1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			mainMenu.isTreeTutorial = true;
@@ -3560,7 +3560,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
 			tutorialDialog.SetTutorial(
-				GameData.TUTORIAL_ITEM_PAGE_INDEX, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+				TutorialConst.TUTORIAL_MESSAGE_ITEM_1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.ITEM_TUTORIAL_MESSAGE_1);
@@ -3745,7 +3745,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.ITEM_TUTORIAL_MESSAGE_2_INIT:
 			soundManager.PlaySeVo(SeVoId.SE_OPEN, false);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_ITEM_PAGE_INDEX + 1,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_ITEM_2,
 				(int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
@@ -3763,7 +3763,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 					tutorialDialog.NextPage();
 				}
 				else{
-					gameData.SetFinishedTutorial(GameData.TUTORIAL_COLLECT_ID);
+					gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_ITEM);
 					gameData.oyajiLifeTimeEnabled = true;
 					gameData.Save();
 					dialogFade.Open(true);
@@ -3800,7 +3800,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_FLOWER_PAGE_INDEX, (int)Button.NEXT,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_FLOWER_1, (int)Button.NEXT,
 				(int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
@@ -3816,7 +3816,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 					tutorialDialog.NextPage();
 				}
 				else{
-					gameData.SetFinishedTutorial(GameData.TUTORIAL_FLOWER_ID);
+					gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_FLOWER);
 					gameData.Save();
 					Utils.Destroy(tutorialDialog);
 					SetNextState(State.MAIN_INIT);
@@ -3849,7 +3849,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			dialogFade.Close();
 			EnqueueWait(dialogFade);
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_SICK_PAGE_INDEX, (int)Button.NEXT,
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_SICK_1, (int)Button.NEXT,
 				(int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
@@ -3865,7 +3865,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 					tutorialDialog.NextPage();
 				}
 				else{
-					gameData.SetFinishedTutorial(GameData.TUTORIAL_SICK_ID);
+					gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_SICK);
 					gameData.Save();
 					Utils.Destroy(tutorialDialog);
 					SetNextState(State.MAIN_INIT);
@@ -3886,7 +3886,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				EnqueueWait(diaryEventModeFade);
 			}
 			tutorialDialog = Utils.InstantiatePrefabComponent<TutorialDialog>("Commons/TutorialDialog", "Layers/Layer9");
-			tutorialDialog.SetTutorial(GameData.TUTORIAL_TWEET_PAGE_INDEX, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
+			tutorialDialog.SetTutorial(TutorialConst.TUTORIAL_MESSAGE_TWEET_1, (int)Button.NEXT, (int)Button.BACK, new ButtonObject.EventHandler(ButtonEventHandler));
 			tutorialDialog.Open();
 			EnqueueWait(tutorialDialog);
 			SetNextState(State.TWEET_TUTORIAL_MESSAGE_1);
@@ -3918,7 +3918,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			
 		case State.TWEET_TUTORIAL_MESSAGE_1_FINAL:
 			Utils.Destroy(tutorialDialog);
-			gameData.SetFinishedTutorial(GameData.TUTORIAL_TWEET_ID);
+			gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_TWEET);
 			gameData.Save();
 			SetNextState(State.MAIN_INIT);
 			break;
@@ -4103,7 +4103,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 		case State.SP_DIARY_INIT:
 			diaryEventModeFade.Close();
 			EnqueueWait(diaryEventModeFade);
-			gameData.SetDiaryState(spDiaryId, GameData.DIARY_STATE_CLEARED);
+			gameData.SetDiaryState(spDiaryId, GameData.DIARY_STATE_UNLOCKED);
 			SetNextState(State.SHOW_SP_DIARY_DIALOG_INIT);
 			break;
 			
@@ -4122,10 +4122,10 @@ public partial class MainScene : AbstractScene, INetworkClient {
 			
 		case State.SP_NETWORK_CONNECTION:
 			if(networkManager.state != NetworkManager.State.CONNECTING){
-				if(networkManager.state == NetworkManager.State.SUCCESSED){
+				if(networkManager.state == NetworkManager.State.NONE){
 					SetNextState(State.SP_ASSET_BUNDLE_CREATE);
 				}else{
-					gameData.SetDiaryState(spDiaryId, GameData.DIARY_STATE_ERROR);
+					gameData.SetDiaryState(spDiaryId, GameData.DIARY_STATE_NEW);
 					mainMenu.SetDiaryNewMarkFlg(true);
 					networkManager.FinishNetworkAnime();
 					dialogFade.Open(true);

@@ -85,7 +85,7 @@ public class ItemSlot : MonoBehaviour
     /// <param name="index"></param>
     public void SetItem( int type, int index )
     {
-        if ( type == (int)ItemType.SUPPLEMENT )
+        if ( type == GameData.ItemSlotState.TYPE_SUPPLEMENT )
         {
             this.icons[index] = Utils.InstantiatePrefabComponent<FadeObject>( this.itemSlotSupplementPrefab, this.slots[index] );
         }

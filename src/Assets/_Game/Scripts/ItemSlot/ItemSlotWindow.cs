@@ -49,7 +49,7 @@ public class ItemSlotWindow : MonoBehaviour
                 GameData.ItemSlotState itemSlot = gameData.GetItemSlotState( i );
 
                 string name;
-                if ( itemSlot.type == (int)ItemType.SUPPLEMENT )
+                if ( itemSlot.type == GameData.ItemSlotState.TYPE_SUPPLEMENT )
                 {
                     name = dataManager.GetSupplementInfo( itemSlot.id ).name;
                 }

@@ -86,9 +86,9 @@ public class HintBannerManager : MonoBehaviour
                     //新着状態から取得済み状態にする
                     for ( int i = 0; i < 300; ++i )
                     {
-                        if ( gameData.GetDiaryState( i ) == (int)EventDataManager.MenuState.RECEIVED )
+                        if ( gameData.GetDiaryState( i ) == GameData.DIARY_STATE_STAND_BY_HINT )
                         {
-                            gameData.SetDiaryState( i, (int)EventDataManager.MenuState.RECEIVED_READ );
+                            gameData.SetDiaryState( i, GameData.DIARY_STATE_NEW_HINT );
                             gameData.Save();
                             MainMenu mainMenu = (MainMenu)FindObjectOfType( typeof(MainMenu) );
                             mainMenu.SetDiaryNewMarkFlg( true );

@@ -1,0 +1,231 @@
+// Stand-in of the Unity player on the device (the host's part). It builds the root objects that the game's
+// Unity scene held, each with the game's own component and the Inspector references between them, then
+// steps the engine, feeds it taps by object path, and prints each scene change and each state change of
+// the current scene. The host program and the tests both run the game through this class.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public class UnityPlayer
+{
+	public const int REQUIRE_WIDTH = 640;
+	public const int REQUIRE_HEIGHT = 960;
+	public const int LAYER_NUM = 24;
+
+	/** The host names that the code's URLs name: all go to the server given to Boot. */
+	private static readonly string[] SERVER_HOSTS = { "game-server.example", "dev.game-server.example", "adserver.example", "dev.adserver.example" };
+
+	/** The managers of the game's scene, each on an object of its own name. */
+	private static readonly Type[] MANAGER_TYPES = {
+		typeof(DataManager), typeof(InputManager), typeof(SceneManager), typeof(SoundManager), typeof(NetworkManager),
+		typeof(AdManager), typeof(ExitAdAPIManager), typeof(PurchaseManager), typeof(SNSManager), typeof(ExchangerManager),
+		typeof(HintBannerManager), typeof(ErrorDialog)
+	};
+
+	/** Scripts that the project's prefabs carried where the game asks a prefab for a base class and casts. */
+	private static readonly Dictionary<string, Type> PREFAB_SCRIPTS = new Dictionary<string, Type> {
+		{ "ItemBoxPage.itemButtonPrefab", typeof(ItemBoxPageButton) },
+		{ "ItemBoxPage.oyajiButtonPrefab", typeof(ItemBoxPageOyajiButton) }
+	};
+
+	private static readonly FieldInfo CURRENT_SCENE = typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic);
+	private static readonly FieldInfo DEBUG_STATE = typeof(AbstractScene).GetField("debugState", BindingFlags.Instance | BindingFlags.NonPublic);
+
+	/** Whether each step lasts 1/30 s of real time, as on the device: the game's own clocks are real time. */
+	public bool realTime;
+
+	private SceneManager sceneManager;
+	private AbstractScene lastScene;
+	private string lastState;
+	private DateTime nextFrameTime;
+
+	/**
+	 * Starts the app: the data folder, where the code's server host names go ("127.0.0.1:PORT"), and the
+	 * first scene (null: the game's own first scene).
+	 */
+	public void Boot(string dataPath, string server, AbstractScene firstScene)
+	{
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Engine.dataPath = Path.GetFullPath(dataPath);
+		Engine.hostMap.Clear();
+		foreach (string host in SERVER_HOSTS) {
+			Engine.hostMap[host] = server;
+		}
+		foreach (KeyValuePair<string, Type> prefabScript in PREFAB_SCRIPTS) {
+			Engine.prefabScripts[prefabScript.Key] = prefabScript.Value;
+		}
+		Engine.Reset();
+		lastScene = null;
+		lastState = null;
+		Engine.LoadScene(delegate {
+			GameObject screen = new GameObject("GameScreen");
+			Camera camera = screen.AddComponent<Camera>();
+			camera.tag = "MainCamera";
+			GameScreen gameScreen = screen.AddComponent<GameScreen>();
+			gameScreen.camera_ = camera;
+			gameScreen.requireWidth = REQUIRE_WIDTH;
+			gameScreen.requireHeight = REQUIRE_HEIGHT;
+
+			List<Component> managers = new List<Component>();
+			managers.Add(gameScreen);
+			foreach (Type type in MANAGER_TYPES) {
+				managers.Add(new GameObject(type.Name).AddComponent(type));
+			}
+			GameObject layers = new GameObject("Layers");
+			for (int i = 1; i <= LAYER_NUM; i++) {
+				new GameObject("Layer" + i).transform.parent = layers.transform;
+			}
+			Wire(managers);
+			sceneManager = (SceneManager)managers.Find(m => m is SceneManager);
+			sceneManager.firstScene = firstScene;
+		});
+	}
+
+	/** The Inspector references of the scene: a field of a manager's type refers to that manager. */
+	private static void Wire(List<Component> managers)
+	{
+		foreach (Component component in managers) {
+			foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+				Component target = managers.Find(m => m.GetType() == field.FieldType);
+				if (target != null && field.GetValue(component) == null) {
+					field.SetValue(component, target);
+				}
+			}
+		}
+	}
+
+	public AbstractScene currentScene {
+		get { return (AbstractScene)CURRENT_SCENE.GetValue(sceneManager); }
+	}
+
+	/** The state of the current scene, as the scene writes it for debugging. */
+	public string currentState {
+		get { return currentScene == null ? null : (string)DEBUG_STATE.GetValue(currentScene); }
+	}
+
+	/** One frame; prints a scene change or a state change of the current scene. */
+	public void Step()
+	{
+		if (realTime) {
+			TimeSpan wait = nextFrameTime - DateTime.UtcNow;
+			if (wait > TimeSpan.Zero) {
+				Thread.Sleep(wait);
+			}
+			nextFrameTime = DateTime.UtcNow.AddSeconds(Engine.FRAME_TIME);
+		}
+		Engine.Step();
+		AbstractScene scene = currentScene;
+		if (scene != lastScene) {
+			lastScene = scene;
+			Engine.Log("[scene] " + scene.GetType().Name);
+		}
+		string state = currentState;
+		if (state != lastState) {
+			lastState = state;
+			if (!string.IsNullOrEmpty(state)) {
+				Engine.Log("[state] " + scene.GetType().Name + " " + state);
+			}
+		}
+	}
+
+	public void Step(int frames)
+	{
+		for (int i = 0; i < frames && !Engine.quitRequested; i++) {
+			Step();
+		}
+	}
+
+	/** Taps the object at the path: the touch begins on one step and ends on the next. */
+	public bool Tap(string path)
+	{
+		if (!Engine.Tap(path)) {
+			Engine.Log("[host] nothing to tap at " + path);
+			return false;
+		}
+		Engine.Log("[host] tap " + path);
+		Step(2);
+		return true;
+	}
+
+	/** Presses the Android Back key. */
+	public void Back()
+	{
+		Engine.PressBack();
+		Step();
+	}
+
+	/** Types into the open software keyboard. */
+	public bool Type(string text)
+	{
+		if (!Engine.TypeText(text)) {
+			Engine.Log("[host] no keyboard is open");
+			return false;
+		}
+		Engine.Log("[host] type " + text);
+		Step();
+		return true;
+	}
+
+	/** The paths of the buttons that a tap can reach now (enabled collider). */
+	public List<string> ButtonPaths()
+	{
+		List<string> paths = new List<string>();
+		foreach (Component component in Engine.AllComponents()) {
+			if (component is ButtonObject) {
+				Collider collider = (Collider)component.GetComponent(typeof(Collider));
+				if (collider != null && collider.enabled) {
+					paths.Add(Engine.PathOf(component.gameObject));
+				}
+			}
+		}
+		return paths;
+	}
+
+	/**
+	 * Runs a script: one command a line: `wait N` (steps), `tap PATH`, `back`, `type TEXT`, `list`, `quit`.
+	 * Lines starting with # are comments.
+	 */
+	public void Run(IEnumerable<string> lines)
+	{
+		foreach (string raw in lines) {
+			string line = raw.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) {
+				continue;
+			}
+			if (Engine.quitRequested) {
+				return;
+			}
+			int space = line.IndexOf(' ');
+			string command = space < 0 ? line : line.Substring(0, space);
+			string argument = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+			switch (command) {
+			case "wait":
+				Step(int.Parse(argument));
+				break;
+			case "tap":
+				Tap(argument);
+				break;
+			case "back":
+				Back();
+				break;
+			case "type":
+				Type(argument);
+				break;
+			case "list":
+				foreach (string path in ButtonPaths()) {
+					Engine.Log("[list] " + path);
+				}
+				break;
+			case "quit":
+				return;
+			default:
+				Engine.Log("[host] unknown command: " + line);
+				break;
+			}
+		}
+	}
+}
