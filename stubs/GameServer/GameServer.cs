@@ -96,6 +96,9 @@ public class GameServer {
 	/** Lines of the maintenance message; null = not in maintenance. When set, every servlet request gets only them. */
 	public string[] maintenanceMessages = null;
 
+	/** Where the log lines go (standard output unless a caller in the same process takes them). */
+	public Action<string> writeLog = Console.WriteLine;
+
 	/** Folder the resource files are read from. */
 	public string resourcesPath = Path.Combine(AppContext.BaseDirectory, "ServerResources");
 
@@ -344,8 +347,8 @@ public class GameServer {
 		return "error " + error;
 	}
 
-	private static void Log (string text) {
-		Console.WriteLine("[server] " + text);
+	private void Log (string text) {
+		writeLog("[server] " + text);
 	}
 
 	//

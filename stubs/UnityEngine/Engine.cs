@@ -134,11 +134,15 @@ namespace UnityEngine
 			}
 		}
 
-		/** Taps the object at the path: a touch Began on the next step and Ended on the one after. */
+		/**
+		 * Taps the object at the path: a touch Began on the next step and Ended on the one after.
+		 * False when there is no such object or its collider is off (the tap would reach nothing).
+		 */
 		public static bool Tap(string path)
 		{
 			GameObject target = Find(path);
-			if (target == null) {
+			Collider collider = target == null ? null : (Collider)target.GetComponent(typeof(Collider));
+			if (collider == null || !collider.enabled) {
 				return false;
 			}
 			tapTarget = target;

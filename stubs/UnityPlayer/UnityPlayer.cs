@@ -34,6 +34,7 @@ public class UnityPlayer
 
 	private static readonly FieldInfo CURRENT_SCENE = typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic);
 	private static readonly FieldInfo DEBUG_STATE = typeof(AbstractScene).GetField("debugState", BindingFlags.Instance | BindingFlags.NonPublic);
+	private static readonly FieldInfo WAIT_QUEUE = typeof(AbstractScene).GetField("waitQueue", BindingFlags.Instance | BindingFlags.NonPublic);
 
 	/** Whether each step lasts 1/30 s of real time, as on the device: the game's own clocks are real time. */
 	public bool realTime;
@@ -107,6 +108,18 @@ public class UnityPlayer
 		get { return currentScene == null ? null : (string)DEBUG_STATE.GetValue(currentScene); }
 	}
 
+	/** Whether the current scene waits for a fade or a dialog to finish (meanwhile its Proc, which reads taps, does not run). */
+	public bool isWaiting {
+		get {
+			foreach (IWaitable waitable in (Queue<IWaitable>)WAIT_QUEUE.GetValue(currentScene)) {
+				if (waitable.IsWaiting()) {
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+
 	/** One frame; prints a scene change or a state change of the current scene. */
 	public void Step()
 	{
@@ -143,7 +156,7 @@ public class UnityPlayer
 	public bool Tap(string path)
 	{
 		if (!Engine.Tap(path)) {
-			Engine.Log("[host] nothing to tap at " + path);
+			Engine.Log("[host] nothing to tap at " + path + " (no such object, or its collider is off)");
 			return false;
 		}
 		Engine.Log("[host] tap " + path);

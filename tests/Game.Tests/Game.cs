@@ -26,17 +26,28 @@ public class Game : IDisposable
 	private static GameServer StartServer()
 	{
 		GameServer gameServer = new GameServer(0);
+		gameServer.writeLog = Engine.Log;
 		gameServer.Start();
 		return gameServer;
 	}
 
-	/** Starts the app; fresh: with an empty data folder, as on a first start. */
-	public void Boot(bool fresh = true, AbstractScene firstScene = null)
+	/** Starts the app; fresh: with an empty data folder, as on a first start; server: where its requests go. */
+	public void Boot(bool fresh = true, AbstractScene firstScene = null, string server = null)
 	{
 		if (fresh && Directory.Exists(dataPath)) {
 			Directory.Delete(dataPath, true);
 		}
-		player.Boot(dataPath, "127.0.0.1:" + server.port, firstScene);
+		player.Boot(dataPath, server ?? "127.0.0.1:" + Game.server.port, firstScene);
+	}
+
+	/** Starts the app and waits for the title, closing the new-package dialogs that it shows. */
+	public void BootToTitle(bool fresh = true)
+	{
+		Boot(fresh);
+		Assert.True(WaitForScene<TitleScene>(600));
+		while (TapWhenReady("Layers/Layer2/SystemDialog(Clone)/button2Parent/CloseButton(Clone)", 90)) {
+		}
+		Assert.True(WaitForState("MAIN"));
 	}
 
 	/** Steps until the condition holds; false after maxFrames. */
@@ -49,6 +60,25 @@ public class Game : IDisposable
 			player.Step();
 		}
 		return condition();
+	}
+
+	/**
+	 * Waits until the object at the path can be tapped (exists, collider on) and the scene reads taps (waits
+	 * for no fade or dialog), then taps it, as a player does once the screen has settled.
+	 */
+	public bool TapWhenReady(string path, int maxFrames = 600)
+	{
+		return WaitFor(() => {
+			GameObject target = GameObject.Find(path);
+			Collider collider = target == null ? null : (Collider)target.GetComponent(typeof(Collider));
+			return collider != null && collider.enabled && !player.isWaiting;
+		}, maxFrames) && player.Tap(path);
+	}
+
+	/** Lines of the log that start with the prefix. */
+	public List<string> Lines(string prefix)
+	{
+		return log.FindAll(line => line.StartsWith(prefix));
 	}
 
 	public bool WaitForScene<T>(int maxFrames = 600) where T : AbstractScene
