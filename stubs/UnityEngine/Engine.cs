@@ -26,6 +26,8 @@ namespace UnityEngine
 		 * to the script that the prefab held (the host fills it).
 		 */
 		public static readonly Dictionary<string, Type> prefabScripts = new Dictionary<string, Type>();
+		/** "Script.field" of a value field to the value that the project's prefabs held where a blank one has 0. */
+		public static readonly Dictionary<string, object> prefabValues = new Dictionary<string, object>();
 		public static int screenWidth = 640;
 		public static int screenHeight = 960;
 		/** Every log line (Debug, Android-side calls, requests) also goes to these listeners. */
@@ -91,7 +93,7 @@ namespace UnityEngine
 		{
 			frame++;
 			CompleteRequests();
-			while (messages.Count > 0) {
+			for (int count = messages.Count; count > 0; count--) {
 				string[] message = messages.Dequeue();
 				GameObject target = Find(message[0]);
 				if (target != null) {
@@ -136,13 +138,13 @@ namespace UnityEngine
 
 		/**
 		 * Taps the object at the path: a touch Began on the next step and Ended on the one after.
-		 * False when there is no such object or its collider is off (the tap would reach nothing).
+		 * Of same-named objects at the path, the first whose collider is on; false when there is none (the
+		 * tap would reach nothing).
 		 */
 		public static bool Tap(string path)
 		{
-			GameObject target = Find(path);
-			Collider collider = target == null ? null : (Collider)target.GetComponent(typeof(Collider));
-			if (collider == null || !collider.enabled) {
+			GameObject target = Find(path, IsTappable);
+			if (target == null) {
 				return false;
 			}
 			tapTarget = target;
@@ -231,11 +233,17 @@ namespace UnityEngine
 
 		internal static GameObject Find(string name)
 		{
+			return Find(name, null);
+		}
+
+		/** Of the objects of the same name at the path, the first that accept takes (null: any). */
+		private static GameObject Find(string name, Func<GameObject, bool> accept)
+		{
 			if (name.Contains("/")) {
 				string[] parts = name.Trim('/').Split('/');
 				foreach (GameObject root in roots) {
 					if (!root.destroyed && root.name == parts[0]) {
-						GameObject found = Descend(root, parts, 1);
+						GameObject found = Descend(root, parts, 1, accept);
 						if (found != null) {
 							return found;
 						}
@@ -244,7 +252,7 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (GameObject root in roots) {
-				GameObject found = Search(root, name);
+				GameObject found = Search(root, name, accept);
 				if (found != null) {
 					return found;
 				}
@@ -252,14 +260,20 @@ namespace UnityEngine
 			return null;
 		}
 
-		private static GameObject Descend(GameObject current, string[] parts, int index)
+		private static bool IsTappable(GameObject gameObject)
+		{
+			Collider collider = (Collider)gameObject.GetComponent(typeof(Collider));
+			return collider != null && collider.enabled;
+		}
+
+		private static GameObject Descend(GameObject current, string[] parts, int index, Func<GameObject, bool> accept)
 		{
 			if (index == parts.Length) {
-				return current;
+				return accept == null || accept(current) ? current : null;
 			}
 			foreach (Transform child in current.transform.children) {
 				if (!child.destroyed && child.gameObject.name == parts[index]) {
-					GameObject found = Descend(child.gameObject, parts, index + 1);
+					GameObject found = Descend(child.gameObject, parts, index + 1, accept);
 					if (found != null) {
 						return found;
 					}
@@ -268,16 +282,16 @@ namespace UnityEngine
 			return null;
 		}
 
-		private static GameObject Search(GameObject current, string name)
+		private static GameObject Search(GameObject current, string name, Func<GameObject, bool> accept)
 		{
 			if (current.destroyed) {
 				return null;
 			}
-			if (current.name == name) {
+			if (current.name == name && (accept == null || accept(current))) {
 				return current;
 			}
 			foreach (Transform child in current.transform.children) {
-				GameObject found = Search(child.gameObject, name);
+				GameObject found = Search(child.gameObject, name, accept);
 				if (found != null) {
 					return found;
 				}

@@ -67,7 +67,7 @@ namespace UnityEngine
 				}
 				break;
 			case "verifyReceipt":
-				Engine.UnitySendMessage(caller, "OnVerifyReceipt", receipts.Remove((string)args[1]) ? "SUCCESS" : "ERROR");
+				Engine.UnitySendMessage(caller, "OnVerifyReceipt", receipts.Contains((string)args[1]) ? "SUCCESS" : "ERROR");
 				break;
 			}
 			return null;

@@ -7,6 +7,7 @@
 //   that is still null gets a blank placeholder (a child object carrying that component, or for a prefab
 //   reference a blank prefab asset), an array field gets ARRAY_LENGTH blank elements (null elements of an
 //   array that the script made get blanks too) and a string field gets "" (Unity never serializes null strings).
+//   A value field that Engine.prefabValues names gets the value that the prefabs held.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -108,6 +109,8 @@ namespace UnityEngine
 						}
 					} else if (value == null && !field.FieldType.IsValueType) {
 						field.SetValue(component, Blank(field.FieldType, component, field.Name, -1));
+					} else if (Engine.prefabValues.TryGetValue(type.Name + "." + field.Name, out value) && field.FieldType.IsValueType) {
+						field.SetValue(component, value);
 					}
 				}
 			} finally {

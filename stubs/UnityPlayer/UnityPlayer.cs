@@ -32,6 +32,11 @@ public class UnityPlayer
 		{ "ItemBoxPage.oyajiButtonPrefab", typeof(ItemBoxPageOyajiButton) }
 	};
 
+	/** Values that the project's prefabs held where the game's code needs more than a blank 0: a page is a screen wide. */
+	private static readonly Dictionary<string, object> PREFAB_VALUES = new Dictionary<string, object> {
+		{ "PageScrollObject.pageSize", (float)REQUIRE_WIDTH }
+	};
+
 	private static readonly FieldInfo CURRENT_SCENE = typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic);
 	private static readonly FieldInfo DEBUG_STATE = typeof(AbstractScene).GetField("debugState", BindingFlags.Instance | BindingFlags.NonPublic);
 	private static readonly FieldInfo WAIT_QUEUE = typeof(AbstractScene).GetField("waitQueue", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -58,6 +63,9 @@ public class UnityPlayer
 		}
 		foreach (KeyValuePair<string, Type> prefabScript in PREFAB_SCRIPTS) {
 			Engine.prefabScripts[prefabScript.Key] = prefabScript.Value;
+		}
+		foreach (KeyValuePair<string, object> prefabValue in PREFAB_VALUES) {
+			Engine.prefabValues[prefabValue.Key] = prefabValue.Value;
 		}
 		Engine.Reset();
 		lastScene = null;

@@ -50,6 +50,31 @@ public class Game : IDisposable
 		Assert.True(WaitForState("MAIN"));
 	}
 
+	/**
+	 * Starts the app with every tutorial marked finished (the test's own call), enters the cage and closes
+	 * the dialogs that greet the player there (new quests), until the cage waits for the player.
+	 */
+	public void BootToMain(bool fresh = true)
+	{
+		BootToTitle(fresh);
+		for (int i = 0; i < TutorialConst.TUTORIAL_NUM; i++) {
+			dataManager.gameData.SetFinishedTutorial(i);
+		}
+		dataManager.gameData.Save();
+		Assert.True(TapWhenReady("Layers/Layer9/TitleButton(Clone)"));
+		Assert.True(WaitForScene<MainScene>());
+		Assert.True(WaitFor(() => {
+			if (player.currentState == "MAIN" && !player.isWaiting) {
+				return true;
+			}
+			string close = player.ButtonPaths().Find(path => path.EndsWith("/CloseButton(Clone)"));
+			if (close != null && !player.isWaiting) {
+				player.Tap(close);
+			}
+			return false;
+		}));
+	}
+
 	/** Steps until the condition holds; false after maxFrames. */
 	public bool WaitFor(Func<bool> condition, int maxFrames = 600)
 	{
