@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine: the player loop and the controls that the host program (stubs/UnityPlayer)
-// uses in place of a device: settings, loading the scene, one step per frame, taps by object path, Back.
+// uses in place of a device: settings, loading the scene, one step per frame, taps and pinches by object
+// path, Back.
 // Time advances by a fixed 1/30 s each step; nothing sleeps. A WWW request started in one step is
 // complete (or failed) when the next step begins, so every run sees the same order of events.
 using System;
@@ -13,6 +14,10 @@ namespace UnityEngine
 	public static class Engine
 	{
 		public const float FRAME_TIME = 1f / 30f;
+		/** A pinch by the host: its steps and the distance between its two fingers at the start and the end (pixels). */
+		public const int PINCH_STEPS = 10;
+		public const float PINCH_START_SPREAD = 100f;
+		public const float PINCH_END_SPREAD = 420f;
 		private const int REQUEST_TIMEOUT_MILLISECONDS = 30000;
 
 		/** Data folder: getFilesDir() of the app and the PlayerPrefs file. */
@@ -43,6 +48,9 @@ namespace UnityEngine
 		private static int frame;
 		private static GameObject tapTarget;
 		private static int tapFrame = -10;
+		/** Steps from the touch's Began to its Ended (1 for a tap) and its fingers (1 for a tap, 2 for a pinch). */
+		private static int touchSteps = 1;
+		private static int fingers = 1;
 		private static int backFrame = -10;
 		private static bool quit;
 
@@ -131,7 +139,7 @@ namespace UnityEngine
 				}
 			}
 			DestroyMarked();
-			if (frame > tapFrame + 1) {
+			if (frame > tapFrame + touchSteps) {
 				tapTarget = null;
 			}
 		}
@@ -149,7 +157,34 @@ namespace UnityEngine
 			}
 			tapTarget = target;
 			tapFrame = frame + 1;
+			touchSteps = 1;
+			fingers = 1;
 			return true;
+		}
+
+		/**
+		 * Pinches out on the object at the path: two fingers on either side of its screen point touch on the
+		 * next step, spread apart from PINCH_START_SPREAD to PINCH_END_SPREAD pixels over PINCH_STEPS steps, and
+		 * lift on the last one. False when there is no such object or its collider is off (a placeholder
+		 * answers its blank collider, as the prefab's gesture area would have one).
+		 */
+		public static bool Pinch(string path)
+		{
+			GameObject target = Find(path);
+			if (target == null || target.collider == null || !target.collider.enabled) {
+				return false;
+			}
+			tapTarget = target;
+			tapFrame = frame + 1;
+			touchSteps = PINCH_STEPS;
+			fingers = 2;
+			return true;
+		}
+
+		/** Whether a tap at the path would reach an object now (Tap would not answer false). */
+		public static bool CanTap(string path)
+		{
+			return Find(path, IsTappable) != null;
 		}
 
 		/** Presses the Android Back key: Input.GetKeyUp(KeyCode.Escape) is true on the next step. */
@@ -457,20 +492,26 @@ namespace UnityEngine
 			requests.Clear();
 		}
 
-		internal static Touch? CurrentTouch()
+		/** The fingers on the screen in this step: none, the one of a tap or the two of a pinch. */
+		internal static Touch[] CurrentTouches()
 		{
-			if (tapTarget == null || (frame != tapFrame && frame != tapFrame + 1)) {
-				return null;
+			if (tapTarget == null || frame < tapFrame || frame > tapFrame + touchSteps) {
+				return new Touch[0];
 			}
-			Touch touch = new Touch();
-			touch.position = ScreenPoint(tapTarget.transform.position);
-			touch.phase = frame == tapFrame ? TouchPhase.Began : TouchPhase.Ended;
-			return touch;
+			TouchPhase phase = frame == tapFrame ? TouchPhase.Began : frame == tapFrame + touchSteps ? TouchPhase.Ended : TouchPhase.Moved;
+			Vector2 center = ScreenPoint(tapTarget.transform.position);
+			Touch[] touches = new Touch[fingers];
+			float spread = fingers == 1 ? 0f : Mathf.Lerp(PINCH_START_SPREAD, PINCH_END_SPREAD, (frame - tapFrame) / (float)touchSteps);
+			for (int i = 0; i < fingers; i++) {
+				touches[i].position = new Vector2(center.x + (i == 0 ? -spread : spread) / 2f, center.y);
+				touches[i].phase = phase;
+			}
+			return touches;
 		}
 
 		internal static GameObject TapTarget()
 		{
-			return CurrentTouch() == null || tapTarget.destroyed ? null : tapTarget;
+			return CurrentTouches().Length == 0 || tapTarget.destroyed ? null : tapTarget;
 		}
 
 		internal static bool IsBackReleased()

@@ -1,7 +1,8 @@
 // Stand-in of the Unity engine: colliders, rays, touch input and the software keyboard.
 // A tap by the host (Engine.Tap) is one touch at the tapped object's screen point, Began on one step
-// and Ended on the next; Physics.Raycast hits the tapped object's collider, whatever the layer mask,
-// while that collider is enabled and the object is alive.
+// and Ended on the next; a pinch (Engine.Pinch) is two such touches that spread apart over several steps.
+// Physics.Raycast hits the touched object's collider, whatever the layer mask, while that collider is
+// enabled and the object is alive.
 
 namespace UnityEngine
 {
@@ -74,12 +75,12 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static int touchCount {
-			get { return Engine.CurrentTouch() == null ? 0 : 1; }
+			get { return Engine.CurrentTouches().Length; }
 		}
 
 		public static Touch GetTouch(int index)
 		{
-			return Engine.CurrentTouch().Value;
+			return Engine.CurrentTouches()[index];
 		}
 
 		public static bool GetKeyUp(KeyCode key)

@@ -109,7 +109,7 @@ namespace UnityEngine
 						}
 					} else if (value == null && !field.FieldType.IsValueType) {
 						field.SetValue(component, Blank(field.FieldType, component, field.Name, -1));
-					} else if (Engine.prefabValues.TryGetValue(type.Name + "." + field.Name, out value) && field.FieldType.IsValueType) {
+					} else if (field.FieldType.IsValueType && Engine.prefabValues.TryGetValue(type.Name + "." + field.Name, out value)) {
 						field.SetValue(component, value);
 					}
 				}

@@ -39,6 +39,7 @@ public class UnityPlayer
 
 	private static readonly FieldInfo CURRENT_SCENE = typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic);
 	private static readonly FieldInfo DEBUG_STATE = typeof(AbstractScene).GetField("debugState", BindingFlags.Instance | BindingFlags.NonPublic);
+	private static readonly FieldInfo STATE = typeof(AbstractScene).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
 	private static readonly FieldInfo WAIT_QUEUE = typeof(AbstractScene).GetField("waitQueue", BindingFlags.Instance | BindingFlags.NonPublic);
 
 	/** Whether each step lasts 1/30 s of real time, as on the device: the game's own clocks are real time. */
@@ -111,9 +112,19 @@ public class UnityPlayer
 		get { return (AbstractScene)CURRENT_SCENE.GetValue(sceneManager); }
 	}
 
-	/** The state of the current scene, as the scene writes it for debugging. */
+	/** The state of the current scene, as the scene writes it for debugging (a scene that writes none: the state it is in). */
 	public string currentState {
-		get { return currentScene == null ? null : (string)DEBUG_STATE.GetValue(currentScene); }
+		get {
+			AbstractScene scene = currentScene;
+			if (scene == null) {
+				return null;
+			}
+			string state = (string)DEBUG_STATE.GetValue(scene);
+			if (string.IsNullOrEmpty(state) && STATE.GetValue(scene) != null) {
+				state = STATE.GetValue(scene).ToString();
+			}
+			return state;
+		}
 	}
 
 	/** Whether the current scene waits for a fade or a dialog to finish (meanwhile its Proc, which reads taps, does not run). */
@@ -172,6 +183,18 @@ public class UnityPlayer
 		return true;
 	}
 
+	/** Pinches out on the object at the path with two fingers: they touch, spread apart over some steps and lift. */
+	public bool Pinch(string path)
+	{
+		if (!Engine.Pinch(path)) {
+			Engine.Log("[host] nothing to pinch at " + path + " (no such object, or its collider is off)");
+			return false;
+		}
+		Engine.Log("[host] pinch " + path);
+		Step(Engine.PINCH_STEPS + 1);
+		return true;
+	}
+
 	/** Presses the Android Back key. */
 	public void Back()
 	{
@@ -207,7 +230,8 @@ public class UnityPlayer
 	}
 
 	/**
-	 * Runs a script: one command a line: `wait N` (steps), `tap PATH`, `back`, `type TEXT`, `list`, `quit`.
+	 * Runs a script: one command a line: `wait N` (steps), `tap PATH`, `pinch PATH`, `back`, `type TEXT`, `list`,
+	 * `quit`.
 	 * Lines starting with # are comments.
 	 */
 	public void Run(IEnumerable<string> lines)
@@ -229,6 +253,9 @@ public class UnityPlayer
 				break;
 			case "tap":
 				Tap(argument);
+				break;
+			case "pinch":
+				Pinch(argument);
 				break;
 			case "back":
 				Back();

@@ -88,22 +88,51 @@ public class Game : IDisposable
 	}
 
 	/**
-	 * Waits until the object at the path can be tapped (exists, collider on) and the scene reads taps (waits
-	 * for no fade or dialog), then taps it, as a player does once the screen has settled.
+	 * Waits until the object at the path can be tapped (an object there has its collider on) and the scene
+	 * reads taps (waits for no fade or dialog), then taps it a step later, as a player does once the screen has
+	 * settled (the game ignores a touch that begins on the step right after one ended).
 	 */
 	public bool TapWhenReady(string path, int maxFrames = 600)
 	{
+		int readySteps = 0;
 		return WaitFor(() => {
-			GameObject target = GameObject.Find(path);
-			Collider collider = target == null ? null : (Collider)target.GetComponent(typeof(Collider));
-			return collider != null && collider.enabled && !player.isWaiting;
+			readySteps = Engine.CanTap(path) && !player.isWaiting ? readySteps + 1 : 0;
+			return readySteps > 1;
 		}, maxFrames) && player.Tap(path);
+	}
+
+	/** Taps the button when it is ready and waits for the scene to reach the state. */
+	public void TapAndWaitForState(string path, string state)
+	{
+		Assert.True(TapWhenReady(path));
+		Assert.True(WaitForState(state));
+	}
+
+	/** Taps the button when it is ready and waits for the scene of type T to wait for the player (state MAIN). */
+	public void Enter<T>(string path) where T : AbstractScene
+	{
+		Assert.True(TapWhenReady(path));
+		Assert.True(WaitForScene<T>());
+		Assert.True(WaitForState("MAIN"));
 	}
 
 	/** Lines of the log that start with the prefix. */
 	public List<string> Lines(string prefix)
 	{
 		return log.FindAll(line => line.StartsWith(prefix));
+	}
+
+	/** The texts shown under the object at the path (what its TextObjects write), in the order they were made. */
+	public List<string> Texts(string path)
+	{
+		List<string> texts = new List<string>();
+		GameObject root = GameObject.Find(path);
+		if (root != null) {
+			foreach (TextMesh textMesh in root.GetComponentsInChildren<TextMesh>()) {
+				texts.Add(textMesh.text);
+			}
+		}
+		return texts;
 	}
 
 	public bool WaitForScene<T>(int maxFrames = 600) where T : AbstractScene

@@ -557,21 +557,21 @@ public class CodeScene : AbstractScene, INetworkClient
                 {
                     gameData.point += bonusInfo.vals[0];
                     message = (string[])StringConst.PRODUCT_CODE_GET_POINT.Clone();
-                    message[1] = string.Format(message[1], bonusInfo.vals[0]);
+                    message[0] = string.Format(message[0], bonusInfo.vals[0]);
                 }
                 //サプリメント個数
                 else if (bonusInfo.type == 7)
                 {
                     gameData.SetSupplementStockNum(bonusInfo.vals[0], gameData.GetSupplementStockNum(bonusInfo.vals[0]) + bonusInfo.vals[1]);
                     message = (string[])StringConst.PRODUCT_CODE_GET_ITEM.Clone();
-                    message[1] = string.Format(message[1], dataManager.GetSupplementInfo(bonusInfo.vals[0]).name);
+                    message[0] = string.Format(message[0], dataManager.GetSupplementInfo(bonusInfo.vals[0]).name);
                 }
                 //せき個数
                 else if (bonusInfo.type == 8)
                 {
                     gameData.SetStoneStockNum(bonusInfo.vals[0], gameData.GetStoneStockNum(bonusInfo.vals[0]) + bonusInfo.vals[1]);
                     message = (string[])StringConst.PRODUCT_CODE_GET_ITEM.Clone();
-                    message[1] = string.Format(message[1], dataManager.GetStoneInfo(bonusInfo.vals[0]).name);
+                    message[0] = string.Format(message[0], dataManager.GetStoneInfo(bonusInfo.vals[0]).name);
                 }
                 //経験値
                 else if (bonusInfo.type == 9)
@@ -629,8 +629,8 @@ public class CodeScene : AbstractScene, INetworkClient
                 //システムダイアログを破壊
                 Utils.Destroy(systemDialog);
 
-                //次の処理に移る
-                SetNextState(State.MAIN_INIT);
+                //次の処理に移る（まだもらえるものがあればそのメッセージへ）
+                SetNextState(this.bonusInfoQueue.Count > 0 ? State.GET_SOMETHING_MESSAGE_INIT : State.MAIN_INIT);
 
                 break;
 

@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/** The main menu of every scene (scenes, sound, title) and the debug scenes that the host starts first. */
+public class NavigationTests : IDisposable
+{
+	private const string MENU = "Layers/Layer6/MainMenu(Clone)/";
+
+	private readonly Game game = new Game();
+
+	public void Dispose()
+	{
+		game.Dispose();
+	}
+
+	[Fact]
+	public void TheMainMenuReachesEverySceneAndTheTitle()
+	{
+		game.BootToMain();
+
+		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<QuestScene>(MENU + "questButton");
+		game.Enter<GuideBookMenuScene>(MENU + "guideButton");
+		game.Enter<HelpScene>(MENU + "helpButton");
+		game.Enter<CodeScene>(MENU + "codeButton");
+		game.Enter<MainScene>(MENU + "mainButton");
+		game.Enter<DiaryScene>(MENU + "diaryButton");
+		Assert.True(game.TapWhenReady(MENU + "titleButton"));
+		Assert.True(game.TapWhenReady("ExitAdAPIManager/exitAdDialogParent/eixtAdDialogPrefab(Clone)/closeButton"));
+		Assert.True(game.WaitForScene<TitleScene>());
+		Assert.True(game.WaitForState("MAIN"));
+	}
+
+	[Fact]
+	public void TheSoundSwitchSilencesTheGameAndIsKeptForTheNextStart()
+	{
+		game.BootToMain();
+		Assert.True(game.TapWhenReady(MENU + "otherButton"));
+		Assert.True(game.TapWhenReady(MENU + "soundButton"));
+		Assert.False(game.dataManager.optionData.isSoundOn);
+
+		game.log.Clear();
+		game.Boot(fresh: false);
+		Assert.True(game.WaitForScene<TitleScene>());
+		Assert.True(game.WaitForState("MAIN"));
+		Assert.True(game.TapWhenReady("Layers/Layer9/TitleButton(Clone)"));
+		Assert.True(game.WaitForScene<MainScene>());
+		Assert.True(game.WaitForState("MAIN"));
+		Assert.False(game.dataManager.optionData.isSoundOn);
+		Assert.Empty(game.Lines("[sound] play"));
+
+		Assert.True(game.TapWhenReady(MENU + "otherButton"));
+		Assert.True(game.TapWhenReady(MENU + "soundButton"));
+		Assert.True(game.dataManager.optionData.isSoundOn);
+		Assert.Contains("[sound] play BGM_MAIN (loop)", game.log);
+		game.Boot(fresh: false);
+		Assert.True(game.dataManager.optionData.isSoundOn);
+	}
+
+	[Fact]
+	public void TheDebugScenesRunWhenTheHostStartsWithThem()
+	{
+		game.Boot(firstScene: new SoundTestScene());
+		Assert.True(game.WaitForScene<SoundTestScene>());
+		Assert.True(game.WaitForState("MAIN"));
+		Assert.Equal(Color.gray, Camera.main.backgroundColor);
+
+		game.Boot(firstScene: new GuideBookTestScene(0));
+		Assert.True(game.WaitForScene<GuideBookTestScene>());
+		game.player.Step(10);
+		Assert.Contains(game.dataManager.GetOyajiInfo(0).name, game.Texts("Layers/Layer4/GuideBookDialog(Clone)"));
+		Assert.NotNull(GameObject.Find("Layers/Layer4/GuideBookDialog(Clone)/oyajiParent/Oyaji_0(Clone)"));
+		Assert.Null(GameObject.Find("ErrorDialog/buttonParent/buttonPrefab(Clone)"));
+	}
+}
