@@ -74,6 +74,24 @@ public class SNSTests : IDisposable
 	}
 
 	[Fact]
+	public void ATweetOfANewOyajiFromTheCageEndsInTheCancelledLogIn()
+	{
+		const string GUIDE_BOOK = "Layers/Layer9/GuideBookDialog(Clone)/";
+		game.BootToMain();
+		long now = Utils.GetCurrentTimeMilliseconds();
+		gameData.SetFloorStateReserveBaby(0, 1, 0, now - 1, now + 3600000L);
+		Assert.True(game.WaitFor(() => gameData.GetCollectablePositionNum() == 1));
+		Assert.True(game.TapWhenReady("Layers/Layer15/CollectButton(Clone)"));
+		game.TapAndWaitForState("Layers/Layer16/OyajiCursorManager(Clone)/buttonPrefab(Clone)", "GET_NEW_OYAJI");
+
+		game.TapAndWaitForState(GUIDE_BOOK + "tweetButton", "TWEET_CONFIRM");
+		game.TapAndWaitForState(CONFIRM + "button2Parent/TweetButton(Clone)", "GET_NEW_OYAJI");
+
+		Assert.Single(game.Lines("[android] jp.co.lanvivia.oyaji.SNSPlugin.logIn()"));
+		Assert.Equal(0, gameData.tweetNum);
+	}
+
+	[Fact]
 	public void WhenTheLogInSucceedsTheDiaryIsPostedWithItsPictureAndTheTweetIsCountedAndSaved()
 	{
 		OpenDiary();

@@ -539,7 +539,6 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				else{
 					soundManager.PlaySeVo(GetVoice(), false);
 					if(isSickOyaji) {
-						gameData.collectSickCount++;
 						tempCollectedSickOyajiNum++;
 					}
 					else {
