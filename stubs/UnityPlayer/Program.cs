@@ -1,5 +1,5 @@
-// The host program: starts the game as the device would (30 frames a second of real time), with the
-// server stand-in in-process unless --server names another one, and runs a tap script.
+// Stand-in of the Unity player on the device, as a program: starts the game as the device would (30 frames
+// a second of real time), with the server stand-in in-process unless --server names another one, and runs a tap script.
 //   --data DIR          data folder (getFilesDir of the app), default ./LocalData
 //   --server HOST:PORT  where the code's server host names go; default: the server stand-in on a free port
 //   --script FILE       lines: wait N, tap PATH, pinch PATH, back, type TEXT, list, quit
