@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine: Animation and its clips, and the SmoothMoves bone animation plug-in.
 // Nothing moves on screen: Play marks a clip playing for its length (a blank clip has length 0, so it
-// ends on the next step), and the events of a clip that plays are sent to its object.
+// ends on the next step), backwards from its time when its speed is negative, and the events of a clip
+// that plays are sent to its object as its time passes them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,24 +84,29 @@ namespace UnityEngine
 		internal int playFrame;
 
 		public float speed { get; set; }
-		public float normalizedTime { get; set; }
 
-		/** Moves the clip on; fires the events passed; false once a clip that does not loop has ended. */
+		public float normalizedTime {
+			get { return clip.length > 0f ? elapsed / clip.length : 0f; }
+			set { elapsed = value * clip.length; }
+		}
+
+		/** Moves the clip on (back when its speed is negative); fires the events passed; a clip that does not loop stops and rewinds at its end. */
 		internal void Advance(float deltaTime, GameObject target)
 		{
 			float before = elapsed;
-			elapsed += deltaTime * Math.Abs(speed);
+			elapsed += deltaTime * speed;
 			bool loop = clip.wrapMode == WrapMode.Loop && clip.length > 0f;
 			foreach (AnimationEvent evt in clip.events.ToArray()) {
 				bool passed = loop
-					? Math.Floor((elapsed - evt.time) / clip.length) > Math.Floor((before - evt.time) / clip.length)
-					: evt.time > before && evt.time <= elapsed || before == 0f && evt.time == 0f;
+					? Math.Floor((elapsed - evt.time) / clip.length) != Math.Floor((before - evt.time) / clip.length)
+					: speed < 0f ? evt.time < before && evt.time >= elapsed : evt.time > before && evt.time <= elapsed || before == 0f && evt.time == 0f;
 				if (passed && !target.destroyed) {
 					target.SendMessage(evt.functionName, null);
 				}
 			}
-			if (!loop && elapsed >= clip.length) {
+			if (!loop && (speed < 0f ? elapsed <= 0f : elapsed >= clip.length)) {
 				playing = false;
+				elapsed = 0f;
 			}
 		}
 	}
@@ -145,10 +151,12 @@ namespace UnityEngine
 				return false;
 			}
 			foreach (AnimationState other in states.Values) {
-				other.playing = false;
+				if (other != state) {
+					other.playing = false;
+					other.elapsed = 0f;
+				}
 			}
 			state.playing = true;
-			state.elapsed = 0f;
 			state.playFrame = UnityEngine.Engine.frameCount;
 			return true;
 		}
@@ -157,6 +165,7 @@ namespace UnityEngine
 		{
 			foreach (AnimationState state in states.Values) {
 				state.playing = false;
+				state.elapsed = 0f;
 			}
 		}
 

@@ -33,6 +33,10 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Type> prefabScripts = new Dictionary<string, Type>();
 		/** "Script.field" of a value field to the value that the project's prefabs held where a blank one has 0. */
 		public static readonly Dictionary<string, object> prefabValues = new Dictionary<string, object>();
+		/** "Script.field" of a reference field to "Script.field" of the part of the prefab that held it: its blank one is made under that part. */
+		public static readonly Dictionary<string, string> prefabParents = new Dictionary<string, string>();
+		/** "Script.animation" to the clip of the Animation of the prefab that carried the script (a blank Animation gets it). */
+		public static readonly Dictionary<string, AnimationClip> prefabClips = new Dictionary<string, AnimationClip>();
 		public static int screenWidth = 640;
 		public static int screenHeight = 960;
 		/** Every log line (Debug, Android-side calls, requests) also goes to these listeners. */
@@ -146,12 +150,12 @@ namespace UnityEngine
 
 		/**
 		 * Taps the object at the path: a touch Began on the next step and Ended on the one after.
-		 * Of same-named objects at the path, the first whose collider is on; false when there is none (the
-		 * tap would reach nothing).
+		 * Of same-named objects at the path, the first whose collider is on (PATH#N: the N-th); false when there
+		 * is none (the tap would reach nothing).
 		 */
 		public static bool Tap(string path)
 		{
-			GameObject target = Find(path, IsTappable);
+			GameObject target = FindNth(path, IsTappable);
 			if (target == null) {
 				return false;
 			}
@@ -166,12 +170,12 @@ namespace UnityEngine
 		 * Pinches out on the object at the path: two fingers on either side of its screen point touch on the
 		 * next step, spread apart from PINCH_START_SPREAD to PINCH_END_SPREAD pixels over PINCH_STEPS steps, and
 		 * lift on the last one. False when there is no such object or its collider is off (a placeholder
-		 * answers its blank collider, as the prefab's gesture area would have one).
+		 * answers its blank collider, as the prefab's gesture area would have one). PATH#N: the N-th such object.
 		 */
 		public static bool Pinch(string path)
 		{
-			GameObject target = Find(path);
-			if (target == null || target.collider == null || !target.collider.enabled) {
+			GameObject target = FindNth(path, gameObject => gameObject.collider != null && gameObject.collider.enabled);
+			if (target == null) {
 				return false;
 			}
 			tapTarget = target;
@@ -184,7 +188,16 @@ namespace UnityEngine
 		/** Whether a tap at the path would reach an object now (Tap would not answer false). */
 		public static bool CanTap(string path)
 		{
-			return Find(path, IsTappable) != null;
+			return FindNth(path, IsTappable) != null;
+		}
+
+		/** The path by which a tap reaches the object: its path, and #N when it is the N-th tappable object there. */
+		public static string TapPathOf(GameObject gameObject)
+		{
+			string path = PathOf(gameObject);
+			int number = 0;
+			Find(path, candidate => IsTappable(candidate) && ++number > 0 && candidate == gameObject);
+			return number > 1 ? path + "#" + number : path;
 		}
 
 		/** Presses the Android Back key: Input.GetKeyUp(KeyCode.Escape) is true on the next step. */
@@ -293,6 +306,17 @@ namespace UnityEngine
 				}
 			}
 			return null;
+		}
+
+		/** Of the objects at the path that accept takes, the N-th for "PATH#N", the first for "PATH". */
+		private static GameObject FindNth(string path, Func<GameObject, bool> accept)
+		{
+			int hash = path.LastIndexOf('#');
+			int number;
+			if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out number)) {
+				return Find(path, accept);
+			}
+			return Find(path.Substring(0, hash), gameObject => accept(gameObject) && --number == 0);
 		}
 
 		private static bool IsTappable(GameObject gameObject)

@@ -8,6 +8,8 @@
 //   reference a blank prefab asset), an array field gets ARRAY_LENGTH blank elements (null elements of an
 //   array that the script made get blanks too) and a string field gets "" (Unity never serializes null strings).
 //   A value field that Engine.prefabValues names gets the value that the prefabs held.
+//   A part that Engine.prefabParents names is made under the part that held it in the prefab, and a blank
+//   Animation of an object whose script Engine.prefabClips names gets the prefab's clip.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,6 +53,12 @@ namespace UnityEngine
 			Component found = gameObject.FindComponent(type);
 			if (found == null && gameObject.isPlaceholder && !gameObject.destroyed) {
 				found = Add(gameObject, Concrete(type), true, true);
+				AnimationClip clip;
+				foreach (Component script in found is Animation ? gameObject.components.ToArray() : new Component[0]) {
+					if (Engine.prefabClips.TryGetValue(script.GetType().Name + ".animation", out clip)) {
+						((Animation)found).AddClip(clip, clip.name);
+					}
+				}
 			}
 			return found;
 		}
@@ -135,11 +143,13 @@ namespace UnityEngine
 		/**
 		 * A blank value for a field (index: its element, or -1). A GameObject field, or a field named ...Prefab(s),
 		 * refers to a prefab: its placeholder is a blank prefab asset outside the scene, carrying the script that
-		 * Engine.prefabScripts names for it; any other component field refers to a part of the object: a child.
+		 * Engine.prefabScripts names for it; any other component field refers to a part of the object: a child
+		 * (of the part that Engine.prefabParents names, which is then a part too).
 		 */
 		private static object Blank(Type type, Component owner, string fieldName, int index)
 		{
 			string name = index < 0 ? fieldName : fieldName + "[" + index + "]";
+			string key = owner.GetType().Name + "." + fieldName;
 			if (type == typeof(string)) {
 				return string.Empty;
 			}
@@ -151,14 +161,14 @@ namespace UnityEngine
 				}
 				return array;
 			}
-			bool isPrefab = type == typeof(GameObject) || fieldName.EndsWith("Prefab") || fieldName.EndsWith("Prefabs");
+			bool isPrefab = (type == typeof(GameObject) || fieldName.EndsWith("Prefab") || fieldName.EndsWith("Prefabs")) && !Engine.prefabParents.ContainsValue(key);
 			if (type == typeof(GameObject) || type == typeof(Transform) || typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract && !IsEngineType(type) || filling.Contains(type)) {
 					return null;
 				}
-				GameObject part = isPrefab ? GameObject.CreateAsset(name) : Child(owner.gameObject, name);
+				GameObject part = isPrefab ? GameObject.CreateAsset(name) : Child(Parent(owner, key), name);
 				Type script;
-				if (isPrefab && Engine.prefabScripts.TryGetValue(owner.GetType().Name + "." + fieldName, out script)) {
+				if (isPrefab && Engine.prefabScripts.TryGetValue(key, out script)) {
 					Add(part, script, true, false);
 				}
 				if (type == typeof(GameObject)) {
@@ -188,6 +198,21 @@ namespace UnityEngine
 				return Activator.CreateInstance(type);
 			}
 			return null;
+		}
+
+		/** The object that a part of the script is made under: the part that Engine.prefabParents names, or the script's own object. */
+		private static GameObject Parent(Component owner, string key)
+		{
+			string parentKey;
+			if (!Engine.prefabParents.TryGetValue(key, out parentKey)) {
+				return owner.gameObject;
+			}
+			FieldInfo field = owner.GetType().GetField(parentKey.Substring(parentKey.IndexOf('.') + 1));
+			if (field.GetValue(owner) == null) {
+				field.SetValue(owner, Blank(field.FieldType, owner, field.Name, -1));
+			}
+			object parent = field.GetValue(owner);
+			return parent is GameObject ? (GameObject)parent : ((Component)parent).gameObject;
 		}
 
 		private static GameObject Child(GameObject owner, string name)

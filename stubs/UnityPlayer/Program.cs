@@ -2,7 +2,7 @@
 // a second of real time), with the server stand-in in-process unless --server names another one, and runs a tap script.
 //   --data DIR          data folder (getFilesDir of the app), default ./LocalData
 //   --server HOST:PORT  where the code's server host names go; default: the server stand-in on a free port
-//   --script FILE       lines: wait N, tap PATH, pinch PATH, back, type TEXT, list, quit
+//   --script FILE       lines: wait N, tap PATH[#N], pinch PATH[#N], back, type TEXT, list, texts [PATH], quit
 //   --frames N          steps to run after the script (default 300)
 //   --scene NAME[:N]    first scene, for the debug scenes (e.g. SoundTestScene, GuideBookTestScene:0)
 //   --no-billing        a device without Google Play billing

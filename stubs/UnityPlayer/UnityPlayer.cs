@@ -15,6 +15,10 @@ public class UnityPlayer
 	public const int REQUIRE_WIDTH = 640;
 	public const int REQUIRE_HEIGHT = 960;
 	public const int LAYER_NUM = 24;
+	/** Steps that a script's tap waits at most for its object to be tappable and the scene to read taps (10 s). */
+	public const int TAP_WAIT_FRAMES = 300;
+	/** Length of the main menu's slide (seconds). */
+	public const float MENU_SLIDE_TIME = 0.3f;
 
 	/** The host names that the code's URLs name: all go to the server given to Boot. */
 	private static readonly string[] SERVER_HOSTS = { "game-server.example", "dev.game-server.example", "adserver.example", "dev.adserver.example" };
@@ -35,6 +39,23 @@ public class UnityPlayer
 	/** Values that the project's prefabs held where the game's code needs more than a blank 0: a page is a screen wide. */
 	private static readonly Dictionary<string, object> PREFAB_VALUES = new Dictionary<string, object> {
 		{ "PageScrollObject.pageSize", (float)REQUIRE_WIDTH }
+	};
+
+	/** Parts of the project's prefabs that held others: the main menu's buttons are in its top menu and its submenus. */
+	private static readonly Dictionary<string, string> PREFAB_PARENTS = new Dictionary<string, string> {
+		{ "MainMenu.mainButton", "MainMenu.topMenu" },
+		{ "MainMenu.doctorButton", "MainMenu.topMenu" },
+		{ "MainMenu.bookShelfButton", "MainMenu.topMenu" },
+		{ "MainMenu.otherButton", "MainMenu.topMenu" },
+		{ "MainMenu.laboratoryButton", "MainMenu.doctorMenu" },
+		{ "MainMenu.questButton", "MainMenu.doctorMenu" },
+		{ "MainMenu.guideButton", "MainMenu.bookShelfMenu" },
+		{ "MainMenu.diaryButton", "MainMenu.bookShelfMenu" },
+		{ "MainMenu.helpButton", "MainMenu.bookShelfMenu" },
+		{ "MainMenu.soundButton", "MainMenu.otherMenu" },
+		{ "MainMenu.codeButton", "MainMenu.otherMenu" },
+		{ "MainMenu.titleButton", "MainMenu.otherMenu" },
+		{ "MainMenu.gamefeatButton", "MainMenu.otherMenu" }
 	};
 
 	private static readonly FieldInfo CURRENT_SCENE = typeof(SceneManager).GetField("currentScene", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -68,6 +89,10 @@ public class UnityPlayer
 		foreach (KeyValuePair<string, object> prefabValue in PREFAB_VALUES) {
 			Engine.prefabValues[prefabValue.Key] = prefabValue.Value;
 		}
+		foreach (KeyValuePair<string, string> prefabParent in PREFAB_PARENTS) {
+			Engine.prefabParents[prefabParent.Key] = prefabParent.Value;
+		}
+		Engine.prefabClips["MainMenu.animation"] = MenuSlideClip();
 		Engine.Reset();
 		lastScene = null;
 		lastState = null;
@@ -93,6 +118,26 @@ public class UnityPlayer
 			sceneManager = (SceneManager)managers.Find(m => m is SceneManager);
 			sceneManager.firstScene = firstScene;
 		});
+	}
+
+	/**
+	 * The main menu's slide: played forward when a submenu opens, its end tells the menu to turn the submenu's
+	 * buttons on; played backwards when it closes, its start tells the menu to turn the top buttons on again.
+	 */
+	private static AnimationClip MenuSlideClip()
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = "slide";
+		clip.SetCurve(string.Empty, typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, MENU_SLIDE_TIME, REQUIRE_WIDTH));
+		AnimationEvent slideIn = new AnimationEvent();
+		slideIn.time = 0f;
+		slideIn.functionName = "OnSlideInAnimationEnd";
+		clip.AddEvent(slideIn);
+		AnimationEvent slideOut = new AnimationEvent();
+		slideOut.time = MENU_SLIDE_TIME;
+		slideOut.functionName = "OnSlideOutAnimationEnd";
+		clip.AddEvent(slideOut);
+		return clip;
 	}
 
 	/** The Inspector references of the scene: a field of a manager's type refers to that manager. */
@@ -130,6 +175,9 @@ public class UnityPlayer
 	/** Whether the current scene waits for a fade or a dialog to finish (meanwhile its Proc, which reads taps, does not run). */
 	public bool isWaiting {
 		get {
+			if (currentScene == null) {
+				return false;
+			}
 			foreach (IWaitable waitable in (Queue<IWaitable>)WAIT_QUEUE.GetValue(currentScene)) {
 				if (waitable.IsWaiting()) {
 					return true;
@@ -171,7 +219,27 @@ public class UnityPlayer
 		}
 	}
 
-	/** Taps the object at the path: the touch begins on one step and ends on the next. */
+	/**
+	 * Steps until the object at the path can be tapped (an object there has its collider on) and the scene reads
+	 * taps (waits for no fade or dialog), and a step more, as a player taps once the screen has settled (the game
+	 * ignores a touch that begins on the step right after one ended); false after maxFrames.
+	 */
+	public bool WaitUntilTappable(string path, int maxFrames)
+	{
+		int readySteps = 0;
+		for (int i = 0; ; i++) {
+			readySteps = Engine.CanTap(path) && !isWaiting ? readySteps + 1 : 0;
+			if (readySteps > 1) {
+				return true;
+			}
+			if (i >= maxFrames || Engine.quitRequested) {
+				return false;
+			}
+			Step();
+		}
+	}
+
+	/** Taps the object at the path (PATH#N: the N-th tappable one there): the touch begins on one step and ends on the next. */
 	public bool Tap(string path)
 	{
 		if (!Engine.Tap(path)) {
@@ -214,7 +282,7 @@ public class UnityPlayer
 		return true;
 	}
 
-	/** The paths of the buttons that a tap can reach now (enabled collider). */
+	/** The paths of the buttons that a tap can reach now (enabled collider), in the form that reaches each (PATH#N). */
 	public List<string> ButtonPaths()
 	{
 		List<string> paths = new List<string>();
@@ -222,7 +290,7 @@ public class UnityPlayer
 			if (component is ButtonObject) {
 				Collider collider = (Collider)component.GetComponent(typeof(Collider));
 				if (collider != null && collider.enabled) {
-					paths.Add(Engine.PathOf(component.gameObject));
+					paths.Add(Engine.TapPathOf(component.gameObject));
 				}
 			}
 		}
@@ -230,8 +298,8 @@ public class UnityPlayer
 	}
 
 	/**
-	 * Runs a script: one command a line: `wait N` (steps), `tap PATH`, `pinch PATH`, `back`, `type TEXT`, `list`,
-	 * `quit`.
+	 * Runs a script: one command a line: `wait N` (steps), `tap PATH` (first waits, TAP_WAIT_FRAMES at most,
+	 * until it can be tapped), `pinch PATH`, `back`, `type TEXT`, `list`, `texts [PATH]`, `quit`.
 	 * Lines starting with # are comments.
 	 */
 	public void Run(IEnumerable<string> lines)
@@ -252,6 +320,7 @@ public class UnityPlayer
 				Step(int.Parse(argument));
 				break;
 			case "tap":
+				WaitUntilTappable(argument, TAP_WAIT_FRAMES);
 				Tap(argument);
 				break;
 			case "pinch":
@@ -266,6 +335,14 @@ public class UnityPlayer
 			case "list":
 				foreach (string path in ButtonPaths()) {
 					Engine.Log("[list] " + path);
+				}
+				break;
+			case "texts":
+				GameObject root = GameObject.Find(argument.Length == 0 ? "Layers" : argument);
+				foreach (TextMesh textMesh in root == null ? new TextMesh[0] : root.GetComponentsInChildren<TextMesh>()) {
+					if (textMesh.renderer == null || textMesh.renderer.enabled) {
+						Engine.Log("[text] " + Engine.PathOf(textMesh.gameObject) + " " + textMesh.text);
+					}
 				}
 				break;
 			case "quit":

@@ -6,7 +6,6 @@ using Xunit;
 /** The quests, the observation diary with the exit ad on leaving it, the help and the guide books. */
 public class BookTests : IDisposable
 {
-	private const string MENU = "Layers/Layer6/MainMenu(Clone)/";
 	private const string DIALOG = "Layers/Layer4/SystemDialog(Clone)";
 	private const string EXIT_AD = "ExitAdAPIManager/exitAdDialogParent/eixtAdDialogPrefab(Clone)/";
 	private const string DIARY_PAGE = "Layers/Layer9/DiaryScroller(Clone)/target/DiaryPage(Clone)/";
@@ -46,7 +45,7 @@ public class BookTests : IDisposable
 		gameData.SetQuestState(TutorialConst.TREE_TUTORIAL_TRIGGER_QUEST_ID, GameData.QUEST_STATE_CLEARED);
 		string open = game.dataManager.GetQuestInfo(0).title;
 		string cleared = game.dataManager.GetQuestInfo(TutorialConst.TREE_TUTORIAL_TRIGGER_QUEST_ID).title;
-		game.Enter<QuestScene>(MENU + "questButton");
+		game.Enter<QuestScene>(game.MenuButton("doctorMenu/questButton"));
 
 		Assert.Contains(open, game.Texts("Layers/Layer9/QuestScroller(Clone)/target"));
 		Assert.DoesNotContain(cleared, game.Texts("Layers/Layer9/QuestScroller(Clone)/target"));
@@ -70,7 +69,7 @@ public class BookTests : IDisposable
 		// the book lists diaries 0, 43 and 1 in this order
 		gameData.SetDiaryState(43, GameData.DIARY_STATE_NEW_HINT);
 		gameData.SetDiaryState(1, GameData.DIARY_STATE_NEW);
-		game.Enter<DiaryScene>(MENU + "diaryButton");
+		game.Enter<DiaryScene>(game.MenuButton("bookShelfMenu/diaryButton"));
 
 		game.TapAndWaitForState(DIARY_PAGE + "itemParents[1]/hintButtonPrefab(Clone)/buttonObject", "HINT_MESSAGE");
 		Assert.Equal(game.dataManager.GetDiaryInfo(43).GetHints(), game.Texts(DIALOG));
@@ -100,10 +99,10 @@ public class BookTests : IDisposable
 	public void LeavingTheDiaryShowsTheExitAdFromTheAdServer()
 	{
 		game.BootToMain();
-		game.Enter<DiaryScene>(MENU + "diaryButton");
+		game.Enter<DiaryScene>(game.MenuButton("bookShelfMenu/diaryButton"));
 		game.log.Clear();
 
-		Assert.True(game.TapWhenReady(MENU + "mainButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("topMenu/mainButton")));
 		Assert.True(game.TapWhenReady(EXIT_AD + "adButton"));
 		Assert.Single(game.Lines("[server] GET " + ExitAdApi.ADS_INFO_PATH));
 		Assert.Single(game.Lines("[server] GET " + ExitAdApi.IMAGE_PATH));
@@ -125,9 +124,9 @@ public class BookTests : IDisposable
 		Assert.True(game.WaitForScene<TitleScene>());
 		Assert.True(game.WaitForState("MAIN"));
 		game.Enter<MainScene>("Layers/Layer9/TitleButton(Clone)");
-		game.Enter<DiaryScene>(MENU + "diaryButton");
+		game.Enter<DiaryScene>(game.MenuButton("bookShelfMenu/diaryButton"));
 
-		Assert.True(game.TapWhenReady(MENU + "mainButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("topMenu/mainButton")));
 		Assert.True(game.WaitForState("EXIT_AD"));
 		Assert.Null(GameObject.Find(EXIT_AD));
 		Assert.True(game.TapWhenReady(DOWNLOADED_AD + "closeButton"));
@@ -140,7 +139,7 @@ public class BookTests : IDisposable
 	{
 		const string CONTENTS = "Layers/Layer9/HelpScroller(Clone)/target";
 		game.BootToMain();
-		game.Enter<HelpScene>(MENU + "helpButton");
+		game.Enter<HelpScene>(game.MenuButton("bookShelfMenu/helpButton"));
 		List<string> menu = game.Texts(CONTENTS);
 		Assert.Contains("おやじの育て方", menu);
 		Assert.Contains("研究室", menu);
@@ -165,7 +164,7 @@ public class BookTests : IDisposable
 		gameData.SetGuideBookMenuState(1, GameData.GUIDE_BOOK_MENU_STATE_NEW);
 		gameData.SetCollectOyajiCount(0, 3);
 		gameData.SetCollectOyajiCount(1, 1);
-		game.Enter<GuideBookMenuScene>(MENU + "guideButton");
+		game.Enter<GuideBookMenuScene>(game.MenuButton("bookShelfMenu/guideButton"));
 
 		game.Enter<GuideBookScene>(BOOK);
 		Assert.Equal(GameData.GUIDE_BOOK_MENU_STATE_UNLOCKED, gameData.GetGuideBookMenuState(1));

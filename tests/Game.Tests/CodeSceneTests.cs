@@ -23,7 +23,7 @@ public class CodeSceneTests : IDisposable
 	private void OpenCodeScene()
 	{
 		game.BootToMain();
-		Assert.True(game.TapWhenReady("Layers/Layer6/MainMenu(Clone)/codeButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("otherMenu/codeButton")));
 		Assert.True(game.WaitForScene<CodeScene>());
 		Assert.True(game.WaitForState("MAIN"));
 	}

@@ -12,6 +12,7 @@ using Xunit;
  */
 public class Game : IDisposable
 {
+	public const string MENU = "Layers/Layer6/MainMenu(Clone)/";
 	public static readonly GameServer server = StartServer();
 	public static readonly string dataPath = Path.Combine(Path.GetTempPath(), "oyaji-tests-" + Environment.ProcessId);
 
@@ -87,18 +88,23 @@ public class Game : IDisposable
 		return condition();
 	}
 
-	/**
-	 * Waits until the object at the path can be tapped (an object there has its collider on) and the scene
-	 * reads taps (waits for no fade or dialog), then taps it a step later, as a player does once the screen has
-	 * settled (the game ignores a touch that begins on the step right after one ended).
-	 */
+	/** Taps the object at the path once it can be tapped and the scene reads taps (UnityPlayer.WaitUntilTappable). */
 	public bool TapWhenReady(string path, int maxFrames = 600)
 	{
-		int readySteps = 0;
-		return WaitFor(() => {
-			readySteps = Engine.CanTap(path) && !player.isWaiting ? readySteps + 1 : 0;
-			return readySteps > 1;
-		}, maxFrames) && player.Tap(path);
+		return player.WaitUntilTappable(path, maxFrames) && player.Tap(path);
+	}
+
+	/**
+	 * The path of a button of the main menu ("topMenu/mainButton", "doctorMenu/laboratoryButton"): a button of a
+	 * submenu is reached by opening the submenu first with its button of the top menu.
+	 */
+	public string MenuButton(string path)
+	{
+		string menu = path.Substring(0, path.IndexOf('/'));
+		if (menu != "topMenu") {
+			Assert.True(TapWhenReady(MENU + "topMenu/" + menu.Replace("Menu", "Button")));
+		}
+		return MENU + path;
 	}
 
 	/** Taps the button when it is ready and waits for the scene to reach the state. */

@@ -5,7 +5,6 @@ using Xunit;
 /** The main menu of every scene (scenes, sound, title) and the debug scenes that the host starts first. */
 public class NavigationTests : IDisposable
 {
-	private const string MENU = "Layers/Layer6/MainMenu(Clone)/";
 
 	private readonly Game game = new Game();
 
@@ -18,15 +17,27 @@ public class NavigationTests : IDisposable
 	public void TheMainMenuReachesEverySceneAndTheTitle()
 	{
 		game.BootToMain();
+		// a submenu's buttons work only while it is open; CLOSE closes it and the top buttons work again
+		Assert.False(Engine.CanTap(Game.MENU + "otherMenu/titleButton"));
+		Assert.True(game.TapWhenReady(Game.MENU + "topMenu/otherButton"));
+		Assert.False(Engine.CanTap(Game.MENU + "topMenu/doctorButton"));
+		Assert.True(game.TapWhenReady(Game.MENU + "closeButton"));
+		Assert.True(game.WaitFor(() => Engine.CanTap(Game.MENU + "topMenu/doctorButton")));
+		Assert.False(Engine.CanTap(Game.MENU + "otherMenu/titleButton"));
+		Assert.False(Engine.CanTap(Game.MENU + "topMenu/mainButton"));
 
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
-		game.Enter<QuestScene>(MENU + "questButton");
-		game.Enter<GuideBookMenuScene>(MENU + "guideButton");
-		game.Enter<HelpScene>(MENU + "helpButton");
-		game.Enter<CodeScene>(MENU + "codeButton");
-		game.Enter<MainScene>(MENU + "mainButton");
-		game.Enter<DiaryScene>(MENU + "diaryButton");
-		Assert.True(game.TapWhenReady(MENU + "titleButton"));
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
+		// the button of the page the player is on is off
+		Assert.True(game.TapWhenReady(Game.MENU + "topMenu/doctorButton"));
+		Assert.True(game.WaitFor(() => Engine.CanTap(Game.MENU + "doctorMenu/questButton")));
+		Assert.False(Engine.CanTap(Game.MENU + "doctorMenu/laboratoryButton"));
+		game.Enter<QuestScene>(Game.MENU + "doctorMenu/questButton");
+		game.Enter<GuideBookMenuScene>(game.MenuButton("bookShelfMenu/guideButton"));
+		game.Enter<HelpScene>(game.MenuButton("bookShelfMenu/helpButton"));
+		game.Enter<CodeScene>(game.MenuButton("otherMenu/codeButton"));
+		game.Enter<MainScene>(game.MenuButton("topMenu/mainButton"));
+		game.Enter<DiaryScene>(game.MenuButton("bookShelfMenu/diaryButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("otherMenu/titleButton")));
 		Assert.True(game.TapWhenReady("ExitAdAPIManager/exitAdDialogParent/eixtAdDialogPrefab(Clone)/closeButton"));
 		Assert.True(game.WaitForScene<TitleScene>());
 		Assert.True(game.WaitForState("MAIN"));
@@ -36,8 +47,7 @@ public class NavigationTests : IDisposable
 	public void TheSoundSwitchSilencesTheGameAndIsKeptForTheNextStart()
 	{
 		game.BootToMain();
-		Assert.True(game.TapWhenReady(MENU + "otherButton"));
-		Assert.True(game.TapWhenReady(MENU + "soundButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("otherMenu/soundButton")));
 		Assert.False(game.dataManager.optionData.isSoundOn);
 
 		game.log.Clear();
@@ -50,8 +60,7 @@ public class NavigationTests : IDisposable
 		Assert.False(game.dataManager.optionData.isSoundOn);
 		Assert.Empty(game.Lines("[sound] play"));
 
-		Assert.True(game.TapWhenReady(MENU + "otherButton"));
-		Assert.True(game.TapWhenReady(MENU + "soundButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("otherMenu/soundButton")));
 		Assert.True(game.dataManager.optionData.isSoundOn);
 		Assert.Contains("[sound] play BGM_MAIN (loop)", game.log);
 		game.Boot(fresh: false);

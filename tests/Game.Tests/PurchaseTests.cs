@@ -20,7 +20,7 @@ public class PurchaseTests : IDisposable
 	private void OpenLaboratory(bool fresh = true)
 	{
 		game.BootToMain(fresh);
-		Assert.True(game.TapWhenReady("Layers/Layer6/MainMenu(Clone)/laboratoryButton"));
+		Assert.True(game.TapWhenReady(game.MenuButton("doctorMenu/laboratoryButton")));
 		Assert.True(game.WaitForScene<LaboratoryMenuScene>());
 		Assert.True(game.WaitForState("MAIN"));
 	}

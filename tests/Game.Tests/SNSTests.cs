@@ -5,7 +5,6 @@ using Xunit;
 /** Sharing to Twitter and LINE through SNSManager and the app's Java side. */
 public class SNSTests : IDisposable
 {
-	private const string MENU = "Layers/Layer6/MainMenu(Clone)/";
 	private const string DIARY_BUTTON = "Layers/Layer9/DiaryScroller(Clone)/target/DiaryPage(Clone)/itemParents[0]/buttonPrefab(Clone)/buttonObject";
 	private const string DIARY_DIALOG = "Layers/Layer4/DiaryDialog(Clone)/";
 	private const string CONFIRM = "Layers/Layer2/SystemDialog(Clone)/";
@@ -25,7 +24,7 @@ public class SNSTests : IDisposable
 	{
 		game.BootToMain();
 		gameData.SetDiaryState(0, GameData.DIARY_STATE_UNLOCKED);
-		game.Enter<DiaryScene>(MENU + "diaryButton");
+		game.Enter<DiaryScene>(game.MenuButton("bookShelfMenu/diaryButton"));
 		game.TapAndWaitForState(DIARY_BUTTON, "SHOW_DIALOG");
 	}
 
@@ -62,7 +61,7 @@ public class SNSTests : IDisposable
 		game.BootToMain();
 		gameData.SetGuideBookMenuState(1, GameData.GUIDE_BOOK_MENU_STATE_UNLOCKED);
 		gameData.SetCollectOyajiCount(0, 1);
-		game.Enter<GuideBookMenuScene>(MENU + "guideButton");
+		game.Enter<GuideBookMenuScene>(game.MenuButton("bookShelfMenu/guideButton"));
 		game.Enter<GuideBookScene>(BOOK);
 		game.TapAndWaitForState(OYAJI, "SHOW_DIALOG");
 

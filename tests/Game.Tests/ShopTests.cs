@@ -4,7 +4,6 @@ using Xunit;
 /** The laboratory and its kit, item and oyaji shops: buying with points, using kits, the tree tutorial. */
 public class ShopTests : IDisposable
 {
-	private const string MENU = "Layers/Layer6/MainMenu(Clone)/";
 	private const string DIALOG = "Layers/Layer4/SystemDialog(Clone)/button2Parent/";
 	private const string KIT_BUTTON = "Layers/Layer6/KitButton(Clone)/buttonObject";
 	private const string ITEM_BUTTON = "Layers/Layer6/ItemButton(Clone)/buttonObject";
@@ -33,14 +32,14 @@ public class ShopTests : IDisposable
 	public void TheLaboratoryLeadsToEachShopAndBack()
 	{
 		game.BootToMain();
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<KitShopScene>(KIT_BUTTON);
 		game.Enter<LaboratoryMenuScene>(BACK_BUTTON);
 		game.Enter<ItemShopScene>(ITEM_BUTTON);
 		game.Enter<LaboratoryMenuScene>(BACK_BUTTON);
 		game.Enter<OyajiShopScene>(OYAJI_BUTTON);
 		game.Enter<LaboratoryMenuScene>(BACK_BUTTON);
-		game.Enter<MainScene>(MENU + "mainButton");
+		game.Enter<MainScene>(game.MenuButton("topMenu/mainButton"));
 	}
 
 	[Fact]
@@ -50,7 +49,7 @@ public class ShopTests : IDisposable
 		int price = game.dataManager.GetCageInfo(1).price;
 		gameData.SetCageKitState(1, GameData.KIT_STATE_NEW);
 		gameData.point = price + 50;
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<KitShopScene>(KIT_BUTTON);
 		gameData.SetFloorStateAdult(0, 0, 0, 0, 0);
 		gameData.drinkId = 1;
@@ -82,7 +81,7 @@ public class ShopTests : IDisposable
 		game.BootToMain();
 		gameData.SetCageKitState(1, GameData.KIT_STATE_UNLOCKED);
 		gameData.point = game.dataManager.GetCageInfo(1).price - 1;
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<KitShopScene>(KIT_BUTTON);
 
 		// a locked kit: no dialog
@@ -115,7 +114,7 @@ public class ShopTests : IDisposable
 		gameData.point = floor.price;
 		Assert.Equal(game.dataManager.GetTreeInfo(0).guideBookInfoId, floor.guideBookInfoId);
 		Assert.Equal(GameData.GUIDE_BOOK_MENU_STATE_LOCKED, gameData.GetGuideBookMenuState(floor.guideBookInfoId));
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<KitShopScene>(KIT_BUTTON);
 
 		// the shop opens on the floor tab, where the new kit is
@@ -158,8 +157,8 @@ public class ShopTests : IDisposable
 		game.TapAndWaitForState("Layers/Layer9/QuestDialog(Clone)/buttonParent/CloseButton(Clone)", "CLEAR_QUEST_REWARD");
 		game.TapAndWaitForState("Layers/Layer9/SystemDialog(Clone)/button2Parent/CloseButton(Clone)", "TREE_TUTORIAL_MESSAGE_1");
 		game.TapAndWaitForState("Layers/Layer9/" + NEXT, "TREE_TUTORIAL_DOCTOR");
-		game.TapAndWaitForState(MENU + "doctorButton", "TREE_TUTORIAL_LABORATORY");
-		Assert.True(game.TapWhenReady(MENU + "laboratoryButton"));
+		game.TapAndWaitForState(Game.MENU + "topMenu/doctorButton", "TREE_TUTORIAL_LABORATORY");
+		Assert.True(game.TapWhenReady(Game.MENU + "doctorMenu/laboratoryButton"));
 
 		// the laboratory: only the kit shop
 		Assert.True(game.WaitForScene<LaboratoryMenuScene>());
@@ -196,7 +195,7 @@ public class ShopTests : IDisposable
 		int supplementPrice = game.dataManager.GetSupplementInfo(0).price;
 		int stonePrice = game.dataManager.GetStoneInfo(0).price;
 		gameData.point = supplementPrice + stonePrice;
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<ItemShopScene>(ITEM_BUTTON);
 
 		game.TapAndWaitForState(Item("ItemPage", 0), "BUY_ITEM_CONFIRM");
@@ -225,7 +224,7 @@ public class ShopTests : IDisposable
 		int price = game.dataManager.GetSupplementInfo(1).price;
 		gameData.SetSupplementStockNum(1, 98);
 		gameData.point = price + game.dataManager.GetSupplementInfo(0).price - 1;
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<ItemShopScene>(ITEM_BUTTON);
 
 		game.TapAndWaitForState(Item("ItemPage", 1), "BUY_ITEM_CONFIRM");
@@ -255,7 +254,7 @@ public class ShopTests : IDisposable
 		int price = game.dataManager.GetOyajiInfo(1).price;
 		gameData.SetCollectOyajiCount(1, 1);
 		gameData.point = price;
-		game.Enter<LaboratoryMenuScene>(MENU + "laboratoryButton");
+		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		game.Enter<OyajiShopScene>(OYAJI_BUTTON);
 
 		// oyaji 0 of the same guide book has not been collected
