@@ -196,6 +196,48 @@ public class MainSceneTests : IDisposable
 	}
 
 	[Fact]
+	public void TheSecondDiaryTutorialAfterTheTreeQuestShowsTheOyajiItsDiaryGivesAndIsSavedFinished()
+	{
+		game.BootToTitle();
+		DiaryInfo diary = game.dataManager.GetDiaryInfo(TutorialConst.DIARY_TUTORIAL_DIARY_ID);
+		OyajiInfo changed = game.dataManager.GetOyajiInfo(diary.GetChangeResults()[0]);
+		// a player at level 1 who has met the oyaji of floor 0 and of the tree and has just cleared the tree quest,
+		// with what came with it before this start (the next quest, the floor of the first package)
+		for (int i = 0; i < TutorialConst.TUTORIAL_NUM; i++) {
+			if (i != TutorialConst.TUTORIAL_DIARY_2) {
+				gameData.SetFinishedTutorial(i);
+			}
+		}
+		gameData.level = 1;
+		gameData.SetCollectOyajiCount(0, 1);
+		gameData.SetCollectOyajiCount(1, 1);
+		gameData.SetCollectOyajiCount(2, 1);
+		gameData.SetQuestState(0, GameData.QUEST_STATE_CLEARED);
+		gameData.SetQuestState(TutorialConst.TREE_TUTORIAL_TRIGGER_QUEST_ID, GameData.QUEST_STATE_CLEARED);
+		gameData.SetQuestState(GameData.TUTORIAL_DIARY_2_QUEST_ID, GameData.QUEST_STATE_CLEARED);
+		gameData.SetQuestState(22, GameData.QUEST_STATE_UNLOCKED);
+		gameData.SetFloorKitState(1, GameData.KIT_STATE_NEW);
+
+		Tap(TITLE_BUTTON);
+		TapThrough(TUTORIAL_NEXT, "DIARY_TUTORIAL_2_MESSAGE_1");
+		TapThrough(TUTORIAL_NEXT, "DIARY_TUTORIAL_2_MESSAGE_2");
+		WaitForState("DIARY_TUTORIAL_2_DIARY_DIALOG");
+		while (!TryTap(DIARY_CLOSE, 5)) {
+			Tap(DIARY_PAGE);
+		}
+		TapThrough(TUTORIAL_NEXT, "DIARY_TUTORIAL_2_MESSAGE_3");
+		Tap(CURSOR);
+		WaitForState("DIARY_TUTORIAL_2_GUIDE_BOOK");
+		Assert.Contains(changed.name, game.Texts(GUIDE_BOOK));
+		Tap(GUIDE_BOOK_CLOSE);
+		WaitForState("MAIN_INIT");
+
+		GameData saved = Saved();
+		Assert.True(saved.IsFinishedTutorial(TutorialConst.TUTORIAL_DIARY_2));
+		Assert.Equal(1, saved.GetCollectOyajiCount(changed.id));
+	}
+
+	[Fact]
 	public void ADrinkMakesBabiesBeBornThatGrowUpOverTime()
 	{
 		game.BootToMain();
@@ -578,6 +620,8 @@ public class MainSceneTests : IDisposable
 		gameData.SetDiaryState(meeting.id, GameData.DIARY_STATE_UNLOCKED);
 		Assert.Empty(DiaryEvents(now + sleepy.stayTime));
 		gameData.skipStayTimeDiaryEventFlg = false;
+		Assert.Empty(DiaryEvents(now + sleepy.stayTime));
+		gameData.SetFinishedTutorial(TutorialConst.TUTORIAL_DIARY_2);
 		Assert.Empty(DiaryEvents(now + sleepy.stayTime - 1));
 		events = DiaryEvents(now + sleepy.stayTime);
 		Assert.Single(events);
