@@ -54,8 +54,8 @@ namespace UnityEngine
 			if (found == null && gameObject.isPlaceholder && !gameObject.destroyed) {
 				found = Add(gameObject, Concrete(type), true, true);
 				AnimationClip clip;
-				foreach (Component script in found is Animation ? gameObject.components.ToArray() : new Component[0]) {
-					if (Engine.prefabClips.TryGetValue(script.GetType().Name + ".animation", out clip)) {
+				foreach (Component script in gameObject.components.ToArray()) {
+					if (found is Animation && Engine.prefabClips.TryGetValue(script.GetType().Name + ".animation", out clip)) {
 						((Animation)found).AddClip(clip, clip.name);
 					}
 				}

@@ -5,6 +5,7 @@ using Xunit;
 /** The main menu of every scene (scenes, sound, title) and the debug scenes that the host starts first. */
 public class NavigationTests : IDisposable
 {
+	private const string MENU = Game.MENU;
 
 	private readonly Game game = new Game();
 
@@ -18,20 +19,20 @@ public class NavigationTests : IDisposable
 	{
 		game.BootToMain();
 		// a submenu's buttons work only while it is open; CLOSE closes it and the top buttons work again
-		Assert.False(Engine.CanTap(Game.MENU + "otherMenu/titleButton"));
-		Assert.True(game.TapWhenReady(Game.MENU + "topMenu/otherButton"));
-		Assert.False(Engine.CanTap(Game.MENU + "topMenu/doctorButton"));
-		Assert.True(game.TapWhenReady(Game.MENU + "closeButton"));
-		Assert.True(game.WaitFor(() => Engine.CanTap(Game.MENU + "topMenu/doctorButton")));
-		Assert.False(Engine.CanTap(Game.MENU + "otherMenu/titleButton"));
-		Assert.False(Engine.CanTap(Game.MENU + "topMenu/mainButton"));
+		Assert.False(Engine.CanTap(MENU + "otherMenu/titleButton"));
+		Assert.True(game.TapWhenReady(MENU + "topMenu/otherButton"));
+		Assert.False(Engine.CanTap(MENU + "topMenu/doctorButton"));
+		Assert.True(game.TapWhenReady(MENU + "closeButton"));
+		Assert.True(game.WaitFor(() => Engine.CanTap(MENU + "topMenu/doctorButton")));
+		Assert.False(Engine.CanTap(MENU + "otherMenu/titleButton"));
+		Assert.False(Engine.CanTap(MENU + "topMenu/mainButton"));
 
 		game.Enter<LaboratoryMenuScene>(game.MenuButton("doctorMenu/laboratoryButton"));
 		// the button of the page the player is on is off
-		Assert.True(game.TapWhenReady(Game.MENU + "topMenu/doctorButton"));
-		Assert.True(game.WaitFor(() => Engine.CanTap(Game.MENU + "doctorMenu/questButton")));
-		Assert.False(Engine.CanTap(Game.MENU + "doctorMenu/laboratoryButton"));
-		game.Enter<QuestScene>(Game.MENU + "doctorMenu/questButton");
+		Assert.True(game.TapWhenReady(MENU + "topMenu/doctorButton"));
+		Assert.True(game.WaitFor(() => Engine.CanTap(MENU + "doctorMenu/questButton")));
+		Assert.False(Engine.CanTap(MENU + "doctorMenu/laboratoryButton"));
+		game.Enter<QuestScene>(MENU + "doctorMenu/questButton");
 		game.Enter<GuideBookMenuScene>(game.MenuButton("bookShelfMenu/guideButton"));
 		game.Enter<HelpScene>(game.MenuButton("bookShelfMenu/helpButton"));
 		game.Enter<CodeScene>(game.MenuButton("otherMenu/codeButton"));
