@@ -53,10 +53,11 @@ namespace UnityEngine
 			Component found = gameObject.FindComponent(type);
 			if (found == null && gameObject.isPlaceholder && !gameObject.destroyed) {
 				found = Add(gameObject, Concrete(type), true, true);
+				Animation animation = found as Animation;
 				AnimationClip clip;
-				foreach (Component script in gameObject.components.ToArray()) {
-					if (found is Animation && Engine.prefabClips.TryGetValue(script.GetType().Name + ".animation", out clip)) {
-						((Animation)found).AddClip(clip, clip.name);
+				foreach (Component script in gameObject.components) {
+					if (animation != null && Engine.prefabClips.TryGetValue(script.GetType().Name + ".animation", out clip)) {
+						animation.AddClip(clip, clip.name);
 					}
 				}
 			}
