@@ -118,6 +118,11 @@ public class UnityPlayer
 			sceneManager = (SceneManager)managers.Find(m => m is SceneManager);
 			sceneManager.firstScene = firstScene;
 		});
+		// as the scene held them: the hint banner hidden until MainScene shows it, no error dialog's button until SetError makes one
+		HintBannerManager hintBannerManager = Utils.GetHintBannerManager();
+		hintBannerManager.buttonObject.collider.enabled = false;
+		hintBannerManager.base_.enabled = false;
+		GameObject.Find("ErrorDialog").GetComponent<ErrorDialog>().button.collider.enabled = false;
 	}
 
 	/**
@@ -221,14 +226,20 @@ public class UnityPlayer
 
 	/**
 	 * Steps until the object at the path can be tapped (an object there has its collider on) and the scene reads
-	 * taps (waits for no fade or dialog), and a step more, as a player taps once the screen has settled (the game
-	 * ignores a touch that begins on the step right after one ended); false after maxFrames.
+	 * taps (waits for no fade or dialog, and its scene and state are those of the step before: a new scene's INIT
+	 * and a state it passes through read none), and a step more, as a player taps once the screen has settled (the
+	 * game ignores a touch that begins on the step right after one ended); false after maxFrames.
 	 */
 	public bool WaitUntilTappable(string path, int maxFrames)
 	{
 		int readySteps = 0;
+		AbstractScene scene = currentScene;
+		string state = currentState;
 		for (int i = 0; ; i++) {
-			readySteps = Engine.CanTap(path) && !isWaiting ? readySteps + 1 : 0;
+			bool settled = currentScene == scene && currentState == state;
+			scene = currentScene;
+			state = currentState;
+			readySteps = settled && Engine.CanTap(path) && !isWaiting ? readySteps + 1 : 0;
 			if (readySteps > 1) {
 				return true;
 			}
