@@ -4,7 +4,6 @@
 // the current scene. The host program and the tests both run the game through this class.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -77,7 +76,6 @@ public class UnityPlayer
 	 */
 	public void Boot(string dataPath, string server, AbstractScene firstScene)
 	{
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.dataPath = Path.GetFullPath(dataPath);
 		Engine.hostMap.Clear();
 		foreach (string host in SERVER_HOSTS) {

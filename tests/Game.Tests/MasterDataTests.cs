@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -37,6 +38,24 @@ public class MasterDataTests : IDisposable
 		LevelInfo level = dataManager.GetLevelInfo(1);
 		Assert.Equal(120, level.exp2Next);
 		Assert.Equal(1, level.GetBonusList(LevelInfo.Bonus.TYPE_UNLOCK_CAGE)[0].val);
+	}
+
+	[Fact]
+	public void OnADeviceThatWritesDecimalsWithACommaTheDecimalsOfTheFilesReadTheSame()
+	{
+		CultureInfo original = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			game.Boot();
+		} finally {
+			CultureInfo.CurrentCulture = original;
+		}
+		DataManager dataManager = game.dataManager;
+
+		Assert.Equal(1.2f, dataManager.GetDrinkInfo(1).lifeTimeCoefficient);
+		Assert.Equal(0.1f, dataManager.GetDrinkInfo(1).GetRareRate(2));
+		Assert.Equal(0.8f, dataManager.GetOyajiInfo(0).shadowScaleX);
+		Assert.Equal(1.5f, dataManager.GetOyajiInfo(0).GetMotionSpeedTable()[4]);
 	}
 
 	[Fact]

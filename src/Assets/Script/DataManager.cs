@@ -678,7 +678,7 @@ public class DataManager : MonoBehaviour
     }
     public void SaveShopProductInfo()
     {
-        using( BinaryWriter writer = new BinaryWriter( File.OpenWrite( Utils.GetDataPath(true) + "/" + SHOP_PRODUCT_DATA_FILE ) ) )
+        using( BinaryWriter writer = new BinaryWriter( File.Create( Utils.GetDataPath(true) + "/" + SHOP_PRODUCT_DATA_FILE ) ) )
         {
             try
             {

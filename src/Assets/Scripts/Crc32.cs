@@ -86,7 +86,7 @@ public class CRC32 {
 
 	/** CRC32計算をする */
 	public static long GetValue(byte[] data, int offset, int length) {
-		if (data == null || length == 0 || offset >= length) {
+		if (data == null || length == 0 || offset + length > data.Length) {
 			throw new System.ArgumentException ("Illigal argment");
 		}
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class StoneInfo {
     public const int EFFECT_TYPE_TEMPERATURE = 0;
@@ -64,7 +65,7 @@ public class StoneInfo {
             nodes = tmpNode.SelectNodes(TAG_VAL);
             vals = new float[nodes.Count];
             for (int i = 0; i < vals.Length; ++i) {
-                vals[i] = float.Parse(nodes[i].InnerText);
+                vals[i] = float.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 public class SupplementInfo {
     public const int EFFECT_TYPE_GROWTH = 0;
@@ -53,7 +54,7 @@ public class SupplementInfo {
             nodes = tmpNode.SelectNodes(TAG_VAL);
             vals = new float[nodes.Count];
             for (int i = 0; i < vals.Length; ++i) {
-                vals[i] = float.Parse(nodes[i].InnerText);
+                vals[i] = float.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 public class TreeInfo {
     public const string TAG_MASTER_DATA = "MasterData";
@@ -26,7 +27,7 @@ public class TreeInfo {
         _name = node.Attributes[ATTRIBUTE_NAME].Value;
         _price = int.Parse(node.Attributes[ATTRIBUTE_PRICE].Value);
         _guideBookInfoId = int.Parse(node.Attributes[ATTRIBUTE_GUIDE_BOOK_INFO_ID].Value);
-        _offsetY = float.Parse(node.Attributes[ATTRIBUTE_OFFSET_Y].Value);
+        _offsetY = float.Parse(node.Attributes[ATTRIBUTE_OFFSET_Y].Value, CultureInfo.InvariantCulture);
 
         XmlNodeList nodes = node.SelectNodes(TAG_APPEARANCE);
         appearanceIdTable = new int[nodes.Count];

@@ -339,7 +339,9 @@ public static class Utils {
 				AndroidJavaObject androidObject = androidClass.GetStatic<AndroidJavaObject>( "currentActivity" );
 				AndroidJavaObject filesDir = androidObject.Call<AndroidJavaObject>( "getFilesDir" );
 				string absolutePath = filesDir.Call<string>( "getCanonicalPath" );
+				filesDir.Dispose();
 				androidObject.Dispose();
+				androidClass.Dispose();
 				
 				dataPath = absolutePath;
 			}
@@ -354,7 +356,7 @@ public static class Utils {
 	
 	public static bool SaveLocalFile( string fileName, byte[] data, bool isPersistent = true ) {
 		bool isOK = true;
-		using( FileStream stream = File.OpenWrite( GetDataPath( isPersistent ) + "/" + fileName ) ) {
+		using( FileStream stream = File.Create( GetDataPath( isPersistent ) + "/" + fileName ) ) {
 			try {
 				stream.Write( data, 0, data.Length );
 			} catch( Exception e ) {

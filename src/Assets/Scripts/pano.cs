@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class OyajiPositionInfo {
 
@@ -34,9 +35,9 @@ public class OyajiPositionInfo {
         XmlNodeList nodes = tmpNode.SelectNodes(TAG_POSITION);
         floorPosisions = new Vector3[nodes.Count];
         for (int i = 0; i < floorPosisions.Length; ++i) {
-            float x = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_X].Value);
-            float y = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Y].Value);
-            float z = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Z].Value);
+            float x = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_X].Value, CultureInfo.InvariantCulture);
+            float y = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Y].Value, CultureInfo.InvariantCulture);
+            float z = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Z].Value, CultureInfo.InvariantCulture);
             floorPosisions[i] = new Vector3(x, y, z);
         }
 
@@ -44,9 +45,9 @@ public class OyajiPositionInfo {
         nodes = tmpNode.SelectNodes(TAG_POSITION);
         treePosisions = new Vector3[nodes.Count];
         for (int i = 0; i < treePosisions.Length; ++i) {
-            float x = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_X].Value);
-            float y = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Y].Value);
-            float z = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Z].Value);
+            float x = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_X].Value, CultureInfo.InvariantCulture);
+            float y = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Y].Value, CultureInfo.InvariantCulture);
+            float z = float.Parse(nodes[i].Attributes[ATTRIBUTE_POSITION_Z].Value, CultureInfo.InvariantCulture);
             treePosisions[i] = new Vector3(x, y, z);
         }
     }

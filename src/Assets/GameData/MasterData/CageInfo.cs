@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// ケージ情報
@@ -38,7 +39,7 @@ public class CageInfo {
     _floorSize = int.Parse( node.Attributes[ATTRIBUTE_FLOOR_SIZE].Value );
     _treeSize = int.Parse( node.Attributes[ATTRIBUTE_TREE_SIZE].Value );
     _itemSlotSize = int.Parse( node.Attributes[ATTRIBUTE_ITEM_SLOT_SIZE].Value );
-    _offsetY = float.Parse( node.Attributes[ATTRIBUTE_OFFSET_Y].Value );
+    _offsetY = float.Parse( node.Attributes[ATTRIBUTE_OFFSET_Y].Value, CultureInfo.InvariantCulture );
 
     int oyajiPositionInfoId = int.Parse( node.Attributes[ATTRIBUTE_OYAJI_POSITION_INFO_ID].Value );
     oyajiPositionInfo = oyajiPositionMaster[oyajiPositionInfoId];

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class DrinkInfo {
   public const string TAG_MASTER_DATA			= "MasterData";		//タグ：マスターデータ
@@ -33,13 +34,13 @@ public class DrinkInfo {
     _name = node.Attributes[ATTRIBUTE_NAME].Value;
     _effectTime = long.Parse( node.Attributes[ATTRIBUTE_EFFECT_TIME].Value );
     _birthTime = long.Parse( node.Attributes[ATTRIBUTE_BIRTH_TIME].Value );
-    _lifeTimeCoefficient = float.Parse( node.Attributes[ATTRIBUTE_LIFE_TIME_COEFFICIENT].Value );
+    _lifeTimeCoefficient = float.Parse( node.Attributes[ATTRIBUTE_LIFE_TIME_COEFFICIENT].Value, CultureInfo.InvariantCulture );
 
     XmlNode rareNode = node.SelectNodes( TAG_RARE )[0];
     XmlNodeList rareRateNodeList = rareNode.SelectNodes( TAG_RARE_RATE );
     rareRates = new float[rareRateNodeList.Count];
     for( int i = 0; i < rareRates.Length; ++i ) {
-      rareRates[i] = float.Parse( rareRateNodeList[i].InnerText );
+      rareRates[i] = float.Parse( rareRateNodeList[i].InnerText, CultureInfo.InvariantCulture );
     }
   }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// 床情報
@@ -39,7 +40,7 @@ public class FloorInfo {
     _name = node.Attributes[ATTRIBUTE_NAME].Value;
     _price = int.Parse( node.Attributes[ATTRIBUTE_PRICE].Value );
     _guideBookInfoId = int.Parse( node.Attributes[ATTRIBUTE_GUIDE_BOOK_INFO_ID].Value );
-    _offsetY = float.Parse( node.Attributes[ATTRIBUTE_OFFSET_Y].Value );
+    _offsetY = float.Parse( node.Attributes[ATTRIBUTE_OFFSET_Y].Value, CultureInfo.InvariantCulture );
 
     XmlNodeList appearanceNodeList = node.SelectNodes( TAG_APPEARANCE );
     appearanceIdTable = new int[appearanceNodeList.Count];

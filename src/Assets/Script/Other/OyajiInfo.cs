@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class OyajiInfo
 {
@@ -253,40 +254,40 @@ public class OyajiInfo
 		}
 
 		subNode = node.SelectNodes(TAG_DRAW_MAIN)[0];
-		_mainScale = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_SCALE].Value);
-		_mainOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_OFFSET_X].Value);
-		_mainOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_OFFSET_Y].Value);
+		_mainScale = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_SCALE].Value, CultureInfo.InvariantCulture);
+		_mainOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_OFFSET_X].Value, CultureInfo.InvariantCulture);
+		_mainOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_OFFSET_Y].Value, CultureInfo.InvariantCulture);
 		_drawPriority = int.Parse (subNode.Attributes[ATTRIBUTE_DRAW_MAIN_PRIORITY].Value);
 
 		subNode = node.SelectNodes(TAG_DRAW_GUIDE)[0];
 		if (subNode != null) {
-			_guideDetailScale = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_SCALE].Value);
-			_guideDetailOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_OFFSET_X].Value);
-			_guideDetailOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_OFFSET_Y].Value);
+			_guideDetailScale = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_SCALE].Value, CultureInfo.InvariantCulture);
+			_guideDetailOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_OFFSET_X].Value, CultureInfo.InvariantCulture);
+			_guideDetailOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_OFFSET_Y].Value, CultureInfo.InvariantCulture);
 			_guideAnimeName = subNode.Attributes[ATTRIBUTE_DRAW_GUIDE_ANIME_NAME].Value;
 		}
 
+		subNode = node.SelectNodes(TAG_EMOTION_ICON)[0];
 		if (subNode != null) {
-			subNode = node.SelectNodes(TAG_EMOTION_ICON)[0];
-			_emotionIconOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_EMOTION_ICON_OFFSET_X].Value);
-			_emotionIconOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_EMOTION_ICON_OFFSET_Y].Value);		
+			_emotionIconOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_EMOTION_ICON_OFFSET_X].Value, CultureInfo.InvariantCulture);
+			_emotionIconOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_EMOTION_ICON_OFFSET_Y].Value, CultureInfo.InvariantCulture);		
 		}
 
 		subNode = node.SelectNodes(TAG_SHADOW)[0];
 		_isShadow = bool.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_FLG].Value);
 		if (_isShadow) {
-			_shadowScaleX = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_SCALE_X].Value);
-			_shadowScaleY = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_SCALE_Y].Value);
-			_shadowOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_OFFSET_X].Value);
-			_shadowOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_OFFSET_Y].Value);
+			_shadowScaleX = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_SCALE_X].Value, CultureInfo.InvariantCulture);
+			_shadowScaleY = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_SCALE_Y].Value, CultureInfo.InvariantCulture);
+			_shadowOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_OFFSET_X].Value, CultureInfo.InvariantCulture);
+			_shadowOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_SHADOW_OFFSET_Y].Value, CultureInfo.InvariantCulture);
 		}
 
 		subNode = node.SelectNodes(TAG_COLLIDER)[0];
-		_buttonColliderWidth = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_WIDTH].Value);
-		_buttonColliderHeight = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_HEIGHT].Value);
-		_buttonColliderOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_OFFSET_X].Value);
-		_buttonColliderOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_OFFSET_Y].Value);	
-		_moveColliderWidth = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_MOVE_WIDTH].Value);
+		_buttonColliderWidth = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_WIDTH].Value, CultureInfo.InvariantCulture);
+		_buttonColliderHeight = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_HEIGHT].Value, CultureInfo.InvariantCulture);
+		_buttonColliderOffsetX = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_OFFSET_X].Value, CultureInfo.InvariantCulture);
+		_buttonColliderOffsetY = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_BUTTON_OFFSET_Y].Value, CultureInfo.InvariantCulture);	
+		_moveColliderWidth = float.Parse (subNode.Attributes[ATTRIBUTE_COLLIDER_MOVE_WIDTH].Value, CultureInfo.InvariantCulture);
 
 		subNode = node.SelectNodes(TAG_TRIGGER)[0];
 		if (subNode != null) {
@@ -381,9 +382,9 @@ public class OyajiInfo
 			if (subNodeList1[i].Name.Equals(TAG_MOTION_ANIMATION_PROGRAM)) {
 				string name = subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_NAME].Value;
 				string smoothMoveName = subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_SMOOTH_MOVE_NAME].Value;
-				float duration = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_DURATION].Value);
-				float scaleX = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_SCALE_X].Value);
-				float scaleY = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_SCALE_Y].Value);
+				float duration = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_DURATION].Value, CultureInfo.InvariantCulture);
+				float scaleX = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_SCALE_X].Value, CultureInfo.InvariantCulture);
+				float scaleY = float.Parse (subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_PROGRAM_SCALE_Y].Value, CultureInfo.InvariantCulture);
 				motions [i] = new ProgramMotion (name, smoothMoveName, duration, scaleX, scaleY);
 			} else {
 				string name = subNodeList1[i].Attributes[ATTRIBUTE_MOTION_ANIMATION_SMOOTH_MOVE_NAME].Value;
@@ -402,7 +403,7 @@ public class OyajiInfo
 		subNodeList1 = subNode1.SelectNodes(TAG_MOTION_ANIMATION_SPEED);
 		motionSpeedTable = new float[subNodeList1.Count];
 		for (int i = 0; i < motionSpeedTable.Length; i++) {
-			motionSpeedTable[i] = float.Parse (subNodeList1[i].InnerText);
+			motionSpeedTable[i] = float.Parse (subNodeList1[i].InnerText, CultureInfo.InvariantCulture);
 		}
 
 		subNode1 = subNode.SelectNodes (TAG_MOTION_IDLE_1_INFO)[0];
@@ -420,7 +421,7 @@ public class OyajiInfo
 
 		subNode1 = subNode.SelectNodes (TAG_MOTION_MOVE_INFO)[0];
 		if (subNode1 != null) {
-			_moveSpeed = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_MOVE_SPEED].Value);
+			_moveSpeed = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_MOVE_SPEED].Value, CultureInfo.InvariantCulture);
 			moveStateCounters = new int[OyajiInfo.STATE_COUNTER_NUM];
 			moveStateCounters [OyajiInfo.STATE_COUNTER_INDEX_MIN] = int.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_MOVE_COUNTER_MIN].Value);
 			moveStateCounters [OyajiInfo.STATE_COUNTER_INDEX_MAX] = int.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_MOVE_COUNTER_MAX].Value);
@@ -430,9 +431,9 @@ public class OyajiInfo
 		subNode1 = subNode.SelectNodes (TAG_MOTION_ROTATE_INFO)[0];
 		if (subNode1 != null) {
 			rotateInfos = new float[OyajiInfo.ROTATE_INFO_NUM];
-			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_MIN] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_MIN].Value);
-			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_MAX] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_MAX].Value);
-			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_SPEED] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_SPEED].Value);
+			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_MIN] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_MIN].Value, CultureInfo.InvariantCulture);
+			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_MAX] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_MAX].Value, CultureInfo.InvariantCulture);
+			rotateInfos [OyajiInfo.ROTATE_INFO_ROTATE_INDEX_SPEED] = float.Parse (subNode1.Attributes[ATTRIBUTE_MOTION_ROTATE_SPEED].Value, CultureInfo.InvariantCulture);
 		}
 
 		subNode1 = subNode.SelectNodes (TAG_MOTION_REACT_INFO)[0];

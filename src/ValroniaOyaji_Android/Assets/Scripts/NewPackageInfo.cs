@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -94,8 +95,8 @@ public class NewPackageInfo
         _unlockId   = int.Parse(node.Attributes[ATTRIBUTE_UNLOCK_ID].Value);
         
         XmlNode des = node.SelectNodes(TAG_DESCRIPTIONS)[0];
-        _characterSize = float.Parse(des.Attributes[ATTRIBUTE_CHARACTER_SIZE].Value);
-        _lineSpace     = float.Parse(des.Attributes[ATTRIBUTE_LINE_SPACE].Value);
+        _characterSize = float.Parse(des.Attributes[ATTRIBUTE_CHARACTER_SIZE].Value, CultureInfo.InvariantCulture);
+        _lineSpace     = float.Parse(des.Attributes[ATTRIBUTE_LINE_SPACE].Value, CultureInfo.InvariantCulture);
         XmlNodeList list = des.SelectNodes(TAG_DESCRIPTIONS_LINE);
         descriptions = new string[list.Count];
         for (int i = 0; i < descriptions.Length; i ++)

@@ -415,7 +415,7 @@ public class GameData {
 		_lastUpdateTime = Utils.Max( currentTime, _lastUpdateTime );
 
 		// 実データを保存
-		using ( BinaryWriter w = new BinaryWriter( File.OpenWrite( Utils.GetDataPath( true ) + "/" + GAME_DATA_FILE ) ) ) {
+		using ( BinaryWriter w = new BinaryWriter( File.Create( Utils.GetDataPath( true ) + "/" + GAME_DATA_FILE ) ) ) {
 			try {
 
 				// データバージョン
