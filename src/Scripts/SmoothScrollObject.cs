@@ -50,7 +50,9 @@ public class SmoothScrollObject : ScrollObject {
         moveCount = 0;
         _isSmoothScrolling = false;
 
-        eventHandler_(SmoothScrollEvent.BEGAN);
+        if (eventHandler_ != null) {
+            eventHandler_(SmoothScrollEvent.BEGAN);
+        }
     }
 
     public override void OnTouchMoved(Vector2 moved, out bool clampedX, out bool clampedY) {
@@ -79,11 +81,15 @@ public class SmoothScrollObject : ScrollObject {
                 _isSmoothScrolling = true;
             }
             else {
-                eventHandler_(SmoothScrollEvent.ENDED);
+                if (eventHandler_ != null) {
+                    eventHandler_(SmoothScrollEvent.ENDED);
+                }
             }
         }
         else {
-            eventHandler_(SmoothScrollEvent.ENDED);
+            if (eventHandler_ != null) {
+                eventHandler_(SmoothScrollEvent.ENDED);
+            }
         }
     }
 
@@ -105,7 +111,9 @@ public class SmoothScrollObject : ScrollObject {
                 || (Mathf.Abs(smoothScrollMove.x) < SMOOTH_SCROLL_MOVE_THRESHOLD && Mathf.Abs(smoothScrollMove.y) < SMOOTH_SCROLL_MOVE_THRESHOLD)) {
                 _isSmoothScrolling = false;
 
-                eventHandler_(SmoothScrollEvent.ENDED);
+                if (eventHandler_ != null) {
+                    eventHandler_(SmoothScrollEvent.ENDED);
+                }
             }
         }
     }

@@ -153,6 +153,7 @@ public class TextObject : MonoBehaviour {
         } else {
             calcY = _height / 2f;
         }
+        textParent.localPosition = Vector3.zero;
         textParent.Translate(new Vector3(calcX, calcY, 0f));
     }
 

@@ -96,13 +96,13 @@ namespace UnityEngine
 	{
 		public float x;
 		public float y;
-		internal float z;
-		internal float w;
+		public float z;
+		public float w;
 
 		public static Quaternion identity { get { return new Quaternion { w = 1f }; } }
 
 		/** The rotation of the given Euler angles in degrees (Unity's order: z, then x, then y). */
-		internal static Quaternion Euler(Vector3 euler)
+		public static Quaternion Euler(Vector3 euler)
 		{
 			double rx = euler.x * Math.PI / 360.0;
 			double ry = euler.y * Math.PI / 360.0;

@@ -64,7 +64,7 @@ public class FadeObject : MonoBehaviour, IWaitable
 			// 時間の割合を算出する
 			float openRatio = Mathf.Clamp01 ((Time.time - startTime) / duration);
 
-			float newOpenAlpha = -Mathf.Lerp (minAlpha, maxAlpha, openRatio) + maxAlpha;
+			float newOpenAlpha = Mathf.Lerp (maxAlpha, minAlpha, openRatio);
 			Utils.SetAlpha(transform, newOpenAlpha);
 
 			// すべて透明になった

@@ -461,6 +461,12 @@ public class InputManager : MonoBehaviour {
 								flickTarget = null;
 							}
 						}
+					} else if (i == 0) { // ジェスチャーオブジェクトの外で離した
+						if (simpleGestureTarget != null) {
+							simpleGestureTarget.OnSimpleCancel(inputManager.gameScreen.ConvertScreenPosToGamePos(touches[0].position));
+							simpleGestureTarget = null;
+						}
+						flickTarget = null;
 					}
 					if (isPinching) { // ジェスチャーの終了
 						isPinching = false;

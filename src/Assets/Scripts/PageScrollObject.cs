@@ -172,7 +172,7 @@ public class PageScrollObject : ScrollObject {
 	      } else if (diff >= pageSize / 2) {
 	        targetPos += pageSize * (num+1);
 	      } else {
-	        targetPos += pageSize * num;
+	        targetPos += pageSize * (int)((target.position.x - transform.position.x) / pageSize);
 	      }
 	    }
 	  } else {
@@ -188,7 +188,7 @@ public class PageScrollObject : ScrollObject {
 	      } else if (diff >= pageSize / 2) {
 	        targetPos += pageSize * (num+1);
 	      } else {
-	        targetPos += pageSize * num;
+	        targetPos += pageSize * (int)((target.position.y - transform.position.y) / pageSize);
 	      }
 	    }
 	  }

@@ -43,7 +43,16 @@ public class SimpleAnimation : MonoBehaviour {
       SetCurve(clip, relativePath, "localPosition", durations, positions, positionXTangents, positionYTangents, positionZTangents);
     }
     if (activeRotationAnime) {
-      SetCurve(clip, relativePath, "localRotation", durations, rotations, rotationXTangents, rotationYTangents, rotationZTangents);
+      // localRotationはクォータニオンなので、オイラー角から変換してwも設定する
+      Vector3[] quaternions = new Vector3[rotations.Length];
+      AnimationCurve curveW = new AnimationCurve();
+      for (int i = 0; i < rotations.Length && i < durations.Length; i++) {
+        Quaternion rotation = Quaternion.Euler(rotations[i]);
+        quaternions[i] = new Vector3(rotation.x, rotation.y, rotation.z);
+        AddKey(curveW, durations[i], rotation.w, new Tangent());
+      }
+      SetCurve(clip, relativePath, "localRotation", durations, quaternions, rotationXTangents, rotationYTangents, rotationZTangents);
+      clip.SetCurve(relativePath, typeof(Transform), "localRotation.w", curveW);
     }
     if (activeScaleAnime) {
       SetCurve(clip, relativePath, "localScale", durations, scales, scaleXTangents, scaleYTangents, scaleZTangents);

@@ -237,7 +237,7 @@ public class OyajiObject : MonoBehaviour {
                     angle = targetRotate;
                     nextState = CalcNextState();
                 }
-                rotateTransform.eulerAngles = new Vector3(rotateTransform.rotation.x, rotateTransform.rotation.y, angle);
+                rotateTransform.eulerAngles = new Vector3(rotateTransform.eulerAngles.x, rotateTransform.eulerAngles.y, angle);
                 break;
             case State.REACT:
                 if (_oyajiInfo.reactType == 0 || _isSick) {

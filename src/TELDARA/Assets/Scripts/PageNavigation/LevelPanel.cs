@@ -21,7 +21,7 @@ public class LevelPanel : MonoBehaviour {
         bool levelUpFlg = false;
         LevelInfo levelInfo = dataManager.GetLevelInfo( level );
         exp += addExp;
-        if ( exp >= levelInfo.exp2Next ) {
+        while ( exp >= levelInfo.exp2Next ) {
             if ( dataManager.GetMaxLevel() == ( level + 1 ) ) {
                 exp = levelInfo.exp2Next - 1;
             }
@@ -30,6 +30,7 @@ public class LevelPanel : MonoBehaviour {
                 level++;
                 SetLevel( level );
                 levelUpFlg = true;
+                levelInfo = dataManager.GetLevelInfo( level );
             }
         }
         SetExpGage( level, exp );

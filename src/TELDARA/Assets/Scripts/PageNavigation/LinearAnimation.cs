@@ -25,9 +25,12 @@ public class LinearAnimation : MonoBehaviour {
         AnimationCurve startPositionCurveX = AnimationCurve.Linear( 0, startPosition.x, duration, endPosition.x );
         AnimationCurve startPositionCurveY = AnimationCurve.Linear( 0, startPosition.y, duration, endPosition.y );
         AnimationCurve startPositionCurveZ = AnimationCurve.Linear( 0, startPosition.z, duration, endPosition.z );
-        AnimationCurve startRotationCurveX = AnimationCurve.Linear( 0, startRotation.x, duration, endRotation.x );
-        AnimationCurve startRotationCurveY = AnimationCurve.Linear( 0, startRotation.y, duration, endRotation.y );
-        AnimationCurve startRotationCurveZ = AnimationCurve.Linear( 0, startRotation.z, duration, endRotation.z );
+        Quaternion startQuaternion = Quaternion.Euler( startRotation );
+        Quaternion endQuaternion = Quaternion.Euler( endRotation );
+        AnimationCurve startRotationCurveX = AnimationCurve.Linear( 0, startQuaternion.x, duration, endQuaternion.x );
+        AnimationCurve startRotationCurveY = AnimationCurve.Linear( 0, startQuaternion.y, duration, endQuaternion.y );
+        AnimationCurve startRotationCurveZ = AnimationCurve.Linear( 0, startQuaternion.z, duration, endQuaternion.z );
+        AnimationCurve startRotationCurveW = AnimationCurve.Linear( 0, startQuaternion.w, duration, endQuaternion.w );
         AnimationCurve startScaleCurveX = AnimationCurve.Linear( 0, startScale.x, duration, endScale.x );
         AnimationCurve startScaleCurveY = AnimationCurve.Linear( 0, startScale.y, duration, endScale.y );
         AnimationCurve startScaleCurveZ = AnimationCurve.Linear( 0, startScale.z, duration, endScale.z );
@@ -39,6 +42,7 @@ public class LinearAnimation : MonoBehaviour {
         clip.SetCurve( relativePath, typeof( Transform ), "localRotation.x", startRotationCurveX );
         clip.SetCurve( relativePath, typeof( Transform ), "localRotation.y", startRotationCurveY );
         clip.SetCurve( relativePath, typeof( Transform ), "localRotation.z", startRotationCurveZ );
+        clip.SetCurve( relativePath, typeof( Transform ), "localRotation.w", startRotationCurveW );
         clip.SetCurve( relativePath, typeof( Transform ), "localScale.x", startScaleCurveX );
         clip.SetCurve( relativePath, typeof( Transform ), "localScale.y", startScaleCurveY );
         clip.SetCurve( relativePath, typeof( Transform ), "localScale.z", startScaleCurveZ );
