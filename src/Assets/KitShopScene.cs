@@ -1013,6 +1013,7 @@ public class KitShopScene : AbstractScene, INetworkClient {
 			SetNextState(State.MAIN_INIT);
 			break;
 		case State.DOWNLOAD_OYAJI_INIT:
+			isFullStorage = false;
 			networkManager.StartNetworkAnime();
 			networkManager.CreateDownloadGage();
 			totalDownloadNum = downloadFileQueue.Count;
@@ -1093,6 +1094,7 @@ public class KitShopScene : AbstractScene, INetworkClient {
 				Utils.Destroy(systemDialog);
 				SetNextState(State.UNLOCK_GUIDE_BOOK_MENU_MESSAGE_INIT);
 			} else {
+				Utils.Destroy(systemDialog);
 				soundManager.PlaySeVo(SeVoId.SE_OK);
 				dialogFade.Open(true);
 				EnqueueWait(dialogFade);

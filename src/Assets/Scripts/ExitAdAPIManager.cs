@@ -101,6 +101,7 @@ public class ExitAdAPIManager : MonoBehaviour {
 				eixtAdDialog = null;
 				lnkurl = null;
 				lnklabel = null;
+				Destroy(adTexture);
 				adTexture = null;
 				dialogState = DialogState.CLOSED;
 			}
@@ -117,22 +118,28 @@ public class ExitAdAPIManager : MonoBehaviour {
 			//レスポンス エラー
 			Debug.LogError(www.error);
 		} else {
-			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.XmlResolver = null;
-			xmlDocument.LoadXml(www.text);
-			XmlNode root = xmlDocument.SelectSingleNode("root");
-			int status = int.Parse(root.SelectSingleNode("status").InnerText);
+			try {
+				XmlDocument xmlDocument = new XmlDocument();
+				xmlDocument.XmlResolver = null;
+				xmlDocument.LoadXml(www.text);
+				XmlNode root = xmlDocument.SelectSingleNode("root");
+				int status = int.Parse(root.SelectSingleNode("status").InnerText);
 			
-			//レスポンス 成功
-			if (status == 1) {
-				XmlNode adsinfo = root.SelectSingleNode("adsinfo");
-				string imgurl = adsinfo.SelectSingleNode("imgurl").InnerText;
-				lnkurl = adsinfo.SelectSingleNode("lnkurl").InnerText;
-				lnklabel = adsinfo.SelectSingleNode("lnklabel").InnerText;
-				GetImage(imgurl);
-			} else {
+				//レスポンス 成功
+				if (status == 1) {
+					XmlNode adsinfo = root.SelectSingleNode("adsinfo");
+					string imgurl = adsinfo.SelectSingleNode("imgurl").InnerText;
+					lnkurl = adsinfo.SelectSingleNode("lnkurl").InnerText;
+					lnklabel = adsinfo.SelectSingleNode("lnklabel").InnerText;
+					GetImage(imgurl);
+				} else {
+					_networkState = NetworkState.ERROR;
+					//レスポンス 失敗
+				}
+			} catch (System.Exception e) {
 				_networkState = NetworkState.ERROR;
-				//レスポンス 失敗
+				//レスポンス 不正
+				Debug.LogError(e);
 			}
 		}
 		
