@@ -11,7 +11,7 @@ public class SmoothScrollObject : ScrollObject {
         ENDED
     }
     public delegate void EventHandler(SmoothScrollEvent smoothScrollEvent);
-    private event EventHandler eventHandler_;
+    private event EventHandler eventHandler_ = delegate { };
 
     public void RegisterEventHandler(EventHandler eventHandler) {
         eventHandler_ += eventHandler;
@@ -50,9 +50,7 @@ public class SmoothScrollObject : ScrollObject {
         moveCount = 0;
         _isSmoothScrolling = false;
 
-        if (eventHandler_ != null) {
-            eventHandler_(SmoothScrollEvent.BEGAN);
-        }
+        eventHandler_(SmoothScrollEvent.BEGAN);
     }
 
     public override void OnTouchMoved(Vector2 moved, out bool clampedX, out bool clampedY) {
@@ -81,15 +79,11 @@ public class SmoothScrollObject : ScrollObject {
                 _isSmoothScrolling = true;
             }
             else {
-                if (eventHandler_ != null) {
-                    eventHandler_(SmoothScrollEvent.ENDED);
-                }
+                eventHandler_(SmoothScrollEvent.ENDED);
             }
         }
         else {
-            if (eventHandler_ != null) {
-                eventHandler_(SmoothScrollEvent.ENDED);
-            }
+            eventHandler_(SmoothScrollEvent.ENDED);
         }
     }
 
@@ -111,9 +105,7 @@ public class SmoothScrollObject : ScrollObject {
                 || (Mathf.Abs(smoothScrollMove.x) < SMOOTH_SCROLL_MOVE_THRESHOLD && Mathf.Abs(smoothScrollMove.y) < SMOOTH_SCROLL_MOVE_THRESHOLD)) {
                 _isSmoothScrolling = false;
 
-                if (eventHandler_ != null) {
-                    eventHandler_(SmoothScrollEvent.ENDED);
-                }
+                eventHandler_(SmoothScrollEvent.ENDED);
             }
         }
     }
