@@ -72,7 +72,7 @@ public class MasterDataTests : IDisposable
 
 			Assert.True(game.TapWhenReady("ErrorDialog/buttonParent/buttonPrefab(Clone)", 300));
 			string mail = game.Lines("[app] OpenURL mailto:")[0];
-			Assert.Contains("Proc():", mail);
+			Assert.Contains("Proc():", Uri.UnescapeDataString(mail));
 		} finally {
 			Engine.resourcesPath = original;
 			Directory.Delete(resources, true);

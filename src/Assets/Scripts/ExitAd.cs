@@ -17,6 +17,10 @@ public class ExitAd : MonoBehaviour
 	 * @return URL
 	 */
 	public string GetURL(){
+		#if UNITY_IPHONE
+		return iosUrl;
+		#else
 		return androidUrl;
+		#endif
 	}
 }

@@ -117,7 +117,7 @@ public abstract class AbstractScene
                 if (buttonObject.id == 1)
                 {
                     //メールアプリを起動する
-                    Application.OpenURL(string.Format(StringConst.SYSTEM_ERROR_MAIL_FORMAT, 1 + "." + 10, "android", this.error));
+                    Application.OpenURL(string.Format(StringConst.SYSTEM_ERROR_MAIL_FORMAT, 1 + "." + 10, "android", Uri.EscapeDataString(this.error)));
                 }
                 break;
         }
