@@ -135,7 +135,7 @@ public class QuestScene : AbstractScene {
 			scissorRectWidth,
 			scissorRectHeight
 		);
-		scissorScroolerCameraComponent.PreRender();
+		scissorScroolerCameraComponent.OnPreRender();
 
 		StackAutoRelease(scissorScrollerCameraObject);
 		

@@ -29,7 +29,7 @@ public class Scissor : MonoBehaviour {
     cam.projectionMatrix = m2 * trans * m1;
   }
 
-  public void PreRender () {
+  public void OnPreRender () {
     SetScissorRect(camera, scissorRect);
   }
 }

@@ -262,7 +262,7 @@ public class HelpScene : AbstractScene {
 		float width = 1f;
 		float height = SCISSOR_HEIGHT / orthographicSize;
         scissor.scissorRect = new Rect(x, y, width, height);
-        scissor.PreRender();
+        scissor.OnPreRender();
         StackAutoRelease(scissorCamera);
 
 		debugStep++;
