@@ -414,8 +414,9 @@ public class GameData {
 		long currentTime = Utils.GetCurrentTimeMilliseconds();
 		_lastUpdateTime = Utils.Max( currentTime, _lastUpdateTime );
 
-		// 実データを保存
-		using ( BinaryWriter w = new BinaryWriter( File.Create( Utils.GetDataPath( true ) + "/" + GAME_DATA_FILE ) ) ) {
+		// 実データを一時ファイルに保存し、書き終えてから差し替える
+		string path = Utils.GetDataPath( true ) + "/" + GAME_DATA_FILE;
+		using ( BinaryWriter w = new BinaryWriter( File.Create( path + ".tmp" ) ) ) {
 			try {
 
 				// データバージョン
@@ -485,8 +486,11 @@ public class GameData {
 
 			} catch ( System.Exception e ) {
 				Debug.LogError( e );
+				return;
 			}
 		}
+		File.Delete( path );
+		File.Move( path + ".tmp", path );
 	}
 
 	// 保存されたゲームデータを読み込み
