@@ -23,7 +23,7 @@ public partial class MainScene : AbstractScene, INetworkClient {
 				EnqueueWait(sceneFade);
 				if(gameData.IsFinishedTutorial(TutorialConst.TUTORIAL_INTRO)){
 					if(gameData.HaveNewDiaryHint()
-						&& Utils.random.Next(HINT_BANNER_DISPLAY_RATE) < HINT_BANNER_DISPLAY_RATE){
+						&& Utils.random.Next(100) < HINT_BANNER_DISPLAY_RATE){
 						hintBannerManager.SetEnabeld(true);
 					}
 					SetNextState(State.MAIN_INIT);
